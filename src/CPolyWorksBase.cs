@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
-using SYBETRO.MsclMacros;
 using SYBETRO.PW.PWObjects;
 using SYBETRO.PW.PWObjects.Attributes.Compare;
 using SYBETRO.Tools;

@@ -32,14 +32,18 @@ namespace SYBETRO.PW
 	public enum EInspectionMode
 	{
 		/// <summary>
-		/// EXTRACT gets 0 by position. VW_TACTILE and STANDARD are also set to 0, so all three are
-		/// the same value, and PMP follows at 1.
+		/// EXTRACT gets 0 by position. VW_TACTILE, PW, COORDIANTE_MEASURING and STANDARD are also
+		/// set to 0, so all five are the same value, and PMP follows at 1.
 		/// </summary>
 		[System.Obsolete]
 		EXTRACT,
 
 		[System.Obsolete]
 		VW_TACTILE = 0,
+
+		PW = 0,
+
+		COORDIANTE_MEASURING = 0,
 
 		STANDARD = 0,
 

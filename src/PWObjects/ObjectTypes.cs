@@ -5,7 +5,6 @@ using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
 using SYBETRO.PW.CustomProperties;
 using SYBETRO.Tools;
-using SYBETRO.Tools.Analytics;
 using SYBETRO.Tools.LoggingSystem;
 using SYBETRO.Tools.Math;
 

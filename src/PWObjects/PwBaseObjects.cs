@@ -1,10 +1,7 @@
 using System;
 using System.Linq;
-using SYBETRO.PW.Context;
 using SYBETRO.PW.PWObjects.Attributes;
-using SYBETRO.PW.PWObjects.Resources;
 using SYBETRO.Tools;
-using SYBETRO.Tools.Main;
 using SYBETRO.Tools.Math;
 using SYBETRO.Tools.ObjectCompare;
 

@@ -7,9 +7,6 @@ using SYBETRO.Tools.LoggingSystem.DLog;
 using SYBETRO.Tools.Math;
 using SYBETRO.Tools.ObjectCompare;
 using SYBETRO.Tools.Properties;
-using SYBETRO.PW.MeasurePlan;
-using SYBETRO.Tools.Stringification;
-using Stringification;
 using MsclEngine;
 
 namespace SYBETRO.PW.PWObjects

@@ -6,9 +6,6 @@ using SYBETRO.Tools;
 using SYBETRO.Tools.LoggingSystem.DLog;
 using SYBETRO.Tools.Math;
 using SYBETRO.Tools.Properties;
-using SYBETRO.PW.MeasurePlan;
-using SYBETRO.Tools.Stringification;
-using Stringification;
 using MsclEngine;
 
 namespace SYBETRO.PW.PWObjects

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SYBETRO.Fictionalization.Communication.Types;
 using SYBETRO.PW.CustomProperties;
 using SYBETRO.PW.PWObjects.Attributes;
-using SYBETRO.PW.PWObjects.Features;
 using SYBETRO.Tools;
 using SYBETRO.Tools.ObjectCompare;
 

@@ -1,4 +1,3 @@
-using SYBETRO.MsclMacros;
 using SYBETRO.PW.PWObjects.Attributes;
 using SYBETRO.Tools.Math;
 using System;

@@ -12,7 +12,7 @@ namespace SYBETRO.PW.PWObjects
     using global::SYBETRO.Tools.LoggingSystem.DLog;
     using global::SYBETRO.Tools.ObjectCompare;
     using global::SYBETRO.PW.PWObjects.Attributes;
-    using static global::SYBETRO.PW.PWObjects.ObjectMeasureMethods;
+    using static global::SYBETRO.PW.ObjectMeasureMethods;
     using global::SYBETRO.PW.Properties;
     using MString = MsclEngine.MString;
     using Version = System.Version;

@@ -3,27 +3,17 @@ using System.Linq;
 
 using SYBETRO.Tools;
 using SYBETRO.Tools.Math;
-using SYBETRO.Tools.Configuration;
 using System.Windows.Forms;
 
 using Dim = SYBETRO.PW.PWObjects.Attributes.Dim;
 using DimensionTolerance = SYBETRO.PW.PWObjects.Attributes.DimensionTolerance;
 using Vec3DProperty = SYBETRO.PW.PWObjects.Attributes.Vec3DProperty;
 using DoubleProperty = SYBETRO.PW.PWObjects.Attributes.DoubleProperty;
-using Positive = SYBETRO.PW.PWObjects.Attributes.Positive;
-using Angle = SYBETRO.PW.PWObjects.Attributes.Angle;
-using Predicate = SYBETRO.PW.PWObjects.Attributes.Predicate;
-using DoubleAccessor = SYBETRO.PW.PWObjects.Attributes.DoubleAccessor;
-using EncodedString = SYBETRO.PW.PWObjects.Attributes.EncodedString;
-using ReferenceSet = SYBETRO.PW.PWObjects.Attributes.ReferenceSet;
-using EDeviation = SYBETRO.PW.PWObjects.Attributes.EDeviation;
 using EName = SYBETRO.PW.PWObjects.Attributes.EName;
-using EMfgFunction = SYBETRO.PW.PWObjects.Attributes.EMfgFunction;
 
 using SYBETRO.Tools.LoggingSystem.DLog;
 using System.Runtime.CompilerServices;
 using static SYBETRO.PW.PWObjects.Attributes.Vec3DProperty;
-using SYBETRO.PW.Configuration;
 using SYBETRO.PW.PWObjects.Attributes;
 using SYBETRO.PW.CustomProperties;
 

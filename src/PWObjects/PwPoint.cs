@@ -1,4 +1,3 @@
-using SYBETRO.MsclMacros;
 using SYBETRO.PW.CustomProperties;
 using SYBETRO.PW.PWObjects.Attributes;
 using System;

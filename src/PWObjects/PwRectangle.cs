@@ -6,7 +6,6 @@ using SYBETRO.PW.PWObjects.Attributes;
 using SYBETRO.Tools;
 using SYBETRO.Tools.Math;
 using MsclEngine;
-using PwFeatureTool;
 
 namespace SYBETRO.PW.PWObjects
 {

@@ -1,5 +1,4 @@
 using SYBETRO.PW.PWObjects.Attributes;
-using SYBETRO.PW.PWObjects.Functional;
 using SYBETRO.Tools;
 using SYBETRO.Tools.Math;
 using MsclEngine;

@@ -1,5 +1,4 @@
 using System;
-using SYBETRO.MsclMacros;
 using SYBETRO.PW.PWObjects;
 
 namespace SYBETRO.PW.PWObjects

@@ -9,7 +9,6 @@ using System.Linq;
 
 namespace SYBETRO.PW.PWObjects.Attributes
 {
-  public delegate void DimensionChangedEventHandler<T>(DimensionChangedEventArgs<T> e);
 
   /// <summary>
   /// Base of a dimension that is read from and written to the application by building commands;

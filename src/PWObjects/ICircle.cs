@@ -1,0 +1,7 @@
+namespace SYBETRO.PW.PWObjects
+{
+	public interface ICircle : IPwFeature, IPwObject, IPositionObject, INormalDirObject, IIsoFeature, IDiameterFeature,
+		IDistance3dObject
+	{
+	}
+}

@@ -1,0 +1,6 @@
+namespace SYBETRO.PW.PWObjects
+{
+	public interface IRpsSurfacePoint : IRpsBase, IPwObject
+	{
+	}
+}

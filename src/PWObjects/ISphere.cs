@@ -1,0 +1,6 @@
+namespace SYBETRO.PW.PWObjects
+{
+	public interface ISphere : IPwFeature, IPwObject, IPositionObject, IIsoFeature, IDiameterFeature, IDistance3dObject
+	{
+	}
+}
