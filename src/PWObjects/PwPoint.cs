@@ -38,7 +38,7 @@ namespace SYBETRO.PW.PWObjects
                 {
                     foreach (var subObject in SubObjects)
                     {
-                        if (subObject.Object!= null && subObject.Object.GetPwType()!= EObject.TYPE.UNKNOWN)
+                        if (subObject.Object!= null && subObject.Object.GetPwType()!= EObject.TYPE.NONE)
                         {
                             CreateReferencedFeaturePoint(subObject, storage, addedSubObjects);
                         }

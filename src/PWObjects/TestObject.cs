@@ -15,6 +15,7 @@ namespace SYBETRO.PW.PWObjects
         public T Nominal { get; set; }
         public T Measured { get; set; }
     }
+    [Serializable]
     public class SimpleDimension<T> : IDimension<T> where T : IEquatable<T>, new()
     {
         /// <summary>
