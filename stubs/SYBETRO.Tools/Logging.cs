@@ -78,7 +78,7 @@ namespace SYBETRO.Tools.LoggingSystem
             _name = name;
             _outer = _current;
             _current = this;
-            Log.Info($"Transaction '{name}' started.", name);
+            Log.Info($"Transaction '{name}' started.", "Start");
         }
 
         internal static void Count(string level)
@@ -96,7 +96,7 @@ namespace SYBETRO.Tools.LoggingSystem
             _disposed = true;
             _watch.Stop();
             if (_current == this) _current = _outer;
-            Log.Info($"Transaction '{_name}' ended after {_watch.Elapsed}: {_warnings} warning(s), {_errors} error(s).", _name);
+            Log.Info($"Transaction '{_name}' ended after {_watch.Elapsed}: {_warnings} warning(s), {_errors} error(s).", "End");
         }
     }
 }

@@ -17,7 +17,7 @@ namespace SYBETRO.Tools
             if (condition) return;
             string text = message == null ? "" : args != null && args.Length > 0 ? message.TryFormat(args) : message;
             var caller = new StackFrame(1, false).GetMethod();
-            Log.Error("Assertion failed: " + text, caller == null ? null : caller.DeclaringType?.Name + "." + caller.Name);
+            new Logger(caller?.DeclaringType?.FullName ?? "?").Error("Assertion failed: " + text, caller?.Name);
         }
 
         /// <summary>Shows an information message box (and logs the message).</summary>
@@ -77,6 +77,10 @@ namespace SYBETRO.Tools
             foreach (T item in items)
                 if (item != null) list.Add(item);
         }
+
+        /// <summary>The text parsed in the invariant culture; 0 when it is not a number.</summary>
+        public static double AsDouble(this string text) =>
+            double.TryParse(text, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out double d) ? d : 0.0;
 
         /// <summary>An independent copy of the string; null stays null.</summary>
         public static string MakeCopySafe(this string s) => s == null ? null : new string(s.ToCharArray());
@@ -141,12 +145,11 @@ namespace SYBETRO.Tools
         public string Name { get; }
     }
 
-    /// <summary>A description given by its resource key; Description is the key itself (no resource source is named).</summary>
+    /// <summary>A description given by its resource key; Description is the key itself (the callers name no resource source).</summary>
     [AttributeUsage(AttributeTargets.All)]
     public class LocalizedDescriptionAttribute : System.ComponentModel.DescriptionAttribute
     {
-        public LocalizedDescriptionAttribute(string resourceKey) : base(resourceKey) { ResourceKey = resourceKey; }
-        public string ResourceKey { get; }
+        public LocalizedDescriptionAttribute(string resourceKey) : base(resourceKey) { }
     }
 
     public interface IVersionGetter

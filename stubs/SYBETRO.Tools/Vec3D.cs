@@ -42,8 +42,7 @@ namespace SYBETRO.Tools.Math
         public bool IsProper() => x.IsProper() && y.IsProper() && z.IsProper();
         public static bool IsNullOrNotProper(Vec3D v) => v == null || !v.IsProper();
 
-        public bool IsZero(double tolerance = 1E-12) =>
-            System.Math.Abs(x) <= tolerance && System.Math.Abs(y) <= tolerance && System.Math.Abs(z) <= tolerance;
+        public bool IsZero() => System.Math.Abs(x) <= 1E-12 && System.Math.Abs(y) <= 1E-12 && System.Math.Abs(z) <= 1E-12;
 
         /// <summary>Each component of other lies within tolerance of this one's.</summary>
         public bool IsInTolerance(Vec3D other, double tolerance) =>
@@ -63,6 +62,7 @@ namespace SYBETRO.Tools.Math
         public static Vec3D operator -(Vec3D a, Vec3D b) => new Vec3D(a.x - b.x, a.y - b.y, a.z - b.z);
         public static Vec3D operator *(Vec3D v, double f) => new Vec3D(v.x * f, v.y * f, v.z * f);
         public static Vec3D operator *(double f, Vec3D v) => v * f;
+        public static explicit operator Vec3D(double all) => new Vec3D(all);
 
         /// <summary>Components formatted in the invariant culture and joined by separator; "not set" components print as "-".</summary>
         public string ToSafeStr(string format, string separator) =>
@@ -75,7 +75,10 @@ namespace SYBETRO.Tools.Math
         public override int GetHashCode() => (x.GetHashCode() * 397 ^ y.GetHashCode()) * 397 ^ z.GetHashCode();
         public override string ToString() => ToSafeStr("G", "; ");
     }
+}
 
+namespace SYBETRO.Tools
+{
     public static class SYBETROMath
     {
         public static bool IsInTolerance(double a, double b, double tolerance) =>
