@@ -1,6 +1,7 @@
 namespace SYBETRO.PW.PWObjects.Attributes
 {
     using System;
+    using SYBETRO.Tools;
     using SYBETRO.Tools.Math;
 
     /// <summary>
@@ -9,10 +10,6 @@ namespace SYBETRO.PW.PWObjects.Attributes
     [Serializable]
     public partial class Dimension3dTolerance: DimensionToleranceBase<Vec3D>
     {
-        /// <summary>
-        /// IsProper is not overridden here and must be provided by another part of this partial
-        /// class.
-        /// </summary>
         public Dimension3dTolerance(Vec3D lower, Vec3D upper)
             : base(lower, upper)
         {
@@ -24,6 +21,14 @@ namespace SYBETRO.PW.PWObjects.Attributes
         public Dimension3dTolerance(DimensionToleranceBase<Vec3D> tol) : base(tol)
         {
             
+        }
+
+        /// <summary>
+        /// As for one dimension: both bounds set and not equal.
+        /// </summary>
+        public override bool IsProper()
+        {
+            return Lower.IsProper() && Upper.IsProper() && !Lower.Equals(Upper);
         }
     }
 }
