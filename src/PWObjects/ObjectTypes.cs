@@ -47,7 +47,7 @@ namespace SYBETRO.PW.PWObjects
         /// Relies on the enum values: POINT (0) through SPHERE (10) are features; any value added
         /// inside that range becomes a feature too.
         /// </summary>
-        public static bool IsFeature(TYPE t) { return ((int)t) >= 0 && ((int)t) <= 10; }
+        public static bool IsFeature(this TYPE t) { return ((int)t) >= 0 && ((int)t) <= 10; }
         /// <summary>
         /// returns the name of the type or "NONE"
         /// </summary>

@@ -7,6 +7,7 @@ using SYBETRO.Tools.Properties;
 using SYBETRO.PW.PWObjects.Attributes;
 using SYBETRO.Tools.LoggingSystem.DLog;
 using MsclEngine;
+using static SYBETRO.PW.CPolyWorksBase;
 
 namespace SYBETRO.PW.PWObjects
 {
@@ -244,7 +245,7 @@ namespace SYBETRO.PW.PWObjects
             try
             {
                 var csDummy = new PwCrossSection() { Name = dummyCsName };
-                csDummy.TryToInitObject();
+                csDummy.TryToInitObject(StorageBox);
                 if (csDummy.ReadFromPw())
                 {
                     var originalOrigin = GetVec3DFromCommand(GetOriginCmd);

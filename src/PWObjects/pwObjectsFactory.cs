@@ -13,7 +13,7 @@ namespace SYBETRO.PW.PWObjects
         /// CreationOptions.Storage, so CreationOptions must be set before any Create call or this
         /// throws on null.
         /// </summary>
-        public TConcrete Create<TConcrete>(string name, ObjectCreationOptions options) where TConcrete : PwObjectBase, new()
+        public TConcrete Create<TConcrete>(string name, ObjectCreationOptions options = null) where TConcrete : PwObjectBase, new()
         {
             // Name is set before TryToInitObject so initialization runs against the final object
             // name.

@@ -13,6 +13,7 @@ namespace SYBETRO.PW.PWObjects.Attributes
 		READONLY = 1 << 3,
 		NOMINAL_READ_COULD_FAIL = 1 << 4,
 		MEASURED_READ_COULD_FAIL = 1 << 5,
-		IGNORE_TOLERANCES = 1 << 6
+		IGNORE_TOLERANCES = 1 << 6,
+		REFERENCED = 1 << 7
 	}
 }
