@@ -104,6 +104,7 @@ namespace MsclEngine
         }
     }
 
+    [Serializable]
     public partial class Command : CommandBase
     {
         public Command() { }

@@ -19,15 +19,19 @@ namespace MsclEngine
     {
         private static readonly List<string> log = new List<string>();
         private static readonly List<Parsed> stored = new List<Parsed>();
+        private static readonly object gate = new object();
 
-        /// <summary>Every line received, in order, as text.</summary>
-        public static IReadOnlyList<string> Log => log;
+        /// <summary>Every line received so far, in order, as text (a copy).</summary>
+        public static IReadOnlyList<string> Log { get { lock (gate) return log.ToList(); } }
 
         /// <summary>Forgets the log and everything stored.</summary>
         public static void Clear()
         {
-            log.Clear();
-            stored.Clear();
+            lock (gate)
+            {
+                log.Clear();
+                stored.Clear();
+            }
         }
 
         /// <summary>Loads a project-state file: one stored line a line, # starts a comment.</summary>
@@ -51,11 +55,16 @@ namespace MsclEngine
         {
             var p = Parse(line) ?? throw new FormatException("Not a macro line: " + line);
             if (p.Args.Any(a => a is Var)) throw new FormatException("A stored line has no out values: " + line);
-            stored.Add(p);
+            lock (gate) stored.Add(p);
         }
 
         /// <summary>Receives one line: logs it; stores it, answers it (answers by argument position), or refuses it (null).</summary>
         internal static object[] Receive(string line)
+        {
+            lock (gate) return ReceiveLocked(line);
+        }
+
+        private static object[] ReceiveLocked(string line)
         {
             log.Add(line);
             var q = Parse(line);
@@ -78,8 +87,9 @@ namespace MsclEngine
         /// <summary>Receives a script sent as it is: logs its lines and accepts it.</summary>
         internal static void ReceiveScript(string text)
         {
-            foreach (var l in text.Split(new[] { "\r\n", "\n", "\r" }, StringSplitOptions.RemoveEmptyEntries))
-                if (l.Trim().Length > 0) log.Add(l);
+            lock (gate)
+                foreach (var l in text.Split(new[] { "\r\n", "\n", "\r" }, StringSplitOptions.RemoveEmptyEntries))
+                    if (l.Trim().Length > 0) log.Add(l);
         }
 
         private static bool Matches(List<object> query, List<object> line)
