@@ -107,6 +107,51 @@ namespace PwExample
                     var result = Read().GetObject(a[0]).CompareNomToMeas(double.Parse(a[1]));
                     return result.AreEqual ? "nominal equals measured" : "differences: " + string.Join(", ", result.Differences.Select(d => d.ToString()));
                 }
+                case "custom-property":
+                {
+                    // OBJECT PROPERTY VALUE: writes an object's custom property and reads it back.
+                    var property = ObjectCp.Properties.First(p => p.Name == a[1] && ObjectCustomProperties.Set != null);
+                    property.SetValCommand(a[2], a[0]).Execute();
+                    return property.GetValue(a[0]);
+                }
+                case "project-property":
+                {
+                    // NAME [VALUE]: writes a project custom property when a value is given, then reads it.
+                    var property = ProjectCustomProperties.Properties.First(p => p.Name == a[0]);
+                    if (a.Length > 1)
+                        property.Value = a[1];
+                    return property.Value;
+                }
+                case "tolerances":
+                {
+                    var objects = Read();
+                    new CsvTolerances().RefreshTolerancesFromObjects(objects);
+                    return string.Join(", ", objects.PwObjects.Select(o => o.Name + ": " + o.GetCPVal(ObjectCustomProperties.ToleranceName)));
+                }
+                case "mirror":
+                {
+                    var mirrored = CD3DClass.CreateMirrorObject(Read().GetObject(a[0]));
+                    var name = mirrored.Name;
+                    CD3DClass.ProcessMirroredName(ref name, false, false);
+                    return "mirrored name " + name + ": " + Describe(new[] { mirrored });
+                }
+                case "left-right":
+                {
+                    var objects = Read();
+                    objects.RemoveLeftOrRightObjects(bool.Parse(a[0]), bool.Parse(a[1]), bool.Parse(a[2]));
+                    return Describe(objects.PwObjects);
+                }
+                case "post-parse":
+                {
+                    var objects = Read();
+                    objects.PostParse(Enum<EInspectionMode>(a[0]));
+                    return Describe(objects.PwObjects);
+                }
+                case "measure-methods":
+                    return string.Join(", ", ObjectMeasureMethods.VwMeasMethods.Value.Keys) + "; " + a[0] + " is proper: " + ObjectMeasureMethods.IsProperVwMeasureMethod(a[0]);
+                case "rename":
+                    new RenameOrder(a[0], a[1]).Do();
+                    return "renamed " + a[0] + " -> " + a[1];
                 default:
                     return "unknown job: " + job;
             }
@@ -117,7 +162,8 @@ namespace PwExample
         private static T Enum<T>(string name) => (T)System.Enum.Parse(typeof(T), name, true);
 
         public static string Describe(IEnumerable<IPwObject> objects)
-            => string.Join(Environment.NewLine, objects.Select(o => $"{o.Name}: {o.GetPwType()}" + string.Concat(
+            => string.Join(Environment.NewLine, objects.Select(o => $"{o.Name}: {o.GetPwType()}"
+                + (o is IPositionObject p ? $" at {p.Position.Nominal}" : "") + string.Concat(
                 o.GetDimensions().Select(d => $" {d.Name[0]}={d.Nominal}/{d.Measured}"))));
     }
 }
