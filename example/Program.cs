@@ -110,7 +110,8 @@ namespace PwExample
                 case "custom-property":
                 {
                     // OBJECT PROPERTY VALUE: writes an object's custom property and reads it back.
-                    var property = ObjectCp.Properties.First(p => p.Name == a[1] && ObjectCustomProperties.Set != null);
+                    _ = ObjectCustomProperties.Set; // the object properties register when their class is first touched
+                    var property = ObjectCp.Properties.First(p => p.Name == a[1]);
                     property.SetValCommand(a[2], a[0]).Execute();
                     return property.GetValue(a[0]);
                 }

@@ -176,8 +176,8 @@ namespace SYBETRO.PW.CustomProperties
 
         protected void ResolveProperRead(MsclEngine.MString contextValue, GetValueFunc getValueFunc)
         {
-            // Values without the marker prefix are left as read. Marked values are rebuilt by
-            // joining the parts in order 1..n, then converted back from macro form.
+            // Values without the marker prefix are converted back from macro form. Marked values
+            // are rebuilt by joining the parts in order 1..n, then converted back from macro form.
             if (!string.IsNullOrWhiteSpace(contextValue.Value) && contextValue.Value.StartsWith(LONG_PROPERTY_VALUE))
             {
                 try
@@ -196,6 +196,10 @@ namespace SYBETRO.PW.CustomProperties
                 {
                     Log.Error("Error while resolving long splitted custom property '" + Name + "'. Error: " + ex.Message, ex, nameof(ResolveProperRead));
                 }
+            }
+            else
+            {
+                contextValue.Value = GetOriginalCustomPropertyValue(contextValue.Value);
             }
         }
     }
