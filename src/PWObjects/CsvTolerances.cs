@@ -194,7 +194,7 @@ namespace SYBETRO.PW.PWObjects
 			PrepareTolerances();
 			foreach (IPwObject io in data.PwObjects)
 			{
-				if (file_name == null || io.GetCPVal(ObjectCustomProperties.Filename) == null || io.GetCPVal(ObjectCustomProperties.Filename).Equals(file_name, StringComparison.InvariantCultureIgnoreCase))
+				if (file_name == null || string.IsNullOrEmpty(io.GetCPVal(ObjectCustomProperties.Filename)) || io.GetCPVal(ObjectCustomProperties.Filename).Equals(file_name, StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetObjectsTolerances(io);
 				}
