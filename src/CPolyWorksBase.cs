@@ -409,12 +409,11 @@ namespace SYBETRO.PW
             param = "{" + qt + param + qt + "}";
             script.AppendLine("DECLARE Ref " + param);
 
-            // ToString uses the current culture, so replacing the comma turns a decimal comma into
-            // the point the macro expects. Example: 0,5 becomes 0.5. Thousands separators are not
-            // added by the default double format.
-            script.AppendLine("DECLARE MaxDst " + inDblMaxDst.ToString().Replace(",", "."));
-            script.AppendLine("DECLARE MaxAng " + inDblMaxAng.ToString().Replace(",", "."));
-            script.AppendLine("DECLARE Resize " + inDblResize.ToString().Replace(",", "."));
+            // The invariant culture gives the decimal point the macro expects, whatever the current
+            // culture. Thousands separators are not added by the default double format.
+            script.AppendLine("DECLARE MaxDst " + inDblMaxDst.ToString(CultureInfo.InvariantCulture));
+            script.AppendLine("DECLARE MaxAng " + inDblMaxAng.ToString(CultureInfo.InvariantCulture));
+            script.AppendLine("DECLARE Resize " + inDblResize.ToString(CultureInfo.InvariantCulture));
 
             script.AppendLine("DECLARE SelMode");
             script.AppendLine(@"DECLARE USE_OBJ { ""All"", ""Specific"" }");
@@ -498,10 +497,10 @@ namespace SYBETRO.PW
             param = "{" + qt + param + qt + "}";
             script.AppendLine("DECLARE Ref " + param);
 
-            script.AppendLine("DECLARE MaxDst " + inDblMaxDst.ToString().Replace(",", "."));
-            script.AppendLine("DECLARE MaxAng " + inDblMaxAng.ToString().Replace(",", "."));
-            script.AppendLine("DECLARE RangeWidth " + inDblRangeWidth.ToString().Replace(",", "."));
-            script.AppendLine("DECLARE Offset " + inDblOffset.ToString().Replace(",", "."));
+            script.AppendLine("DECLARE MaxDst " + inDblMaxDst.ToString(CultureInfo.InvariantCulture));
+            script.AppendLine("DECLARE MaxAng " + inDblMaxAng.ToString(CultureInfo.InvariantCulture));
+            script.AppendLine("DECLARE RangeWidth " + inDblRangeWidth.ToString(CultureInfo.InvariantCulture));
+            script.AppendLine("DECLARE Offset " + inDblOffset.ToString(CultureInfo.InvariantCulture));
 
             script.AppendLine("DECLARE SelMode");
             script.AppendLine(@"DECLARE USE_OBJ { ""All"", ""Specific"" }");
@@ -616,8 +615,8 @@ namespace SYBETRO.PW
             inStrSign = qt + inStrSign + qt;
             script.AppendLine("DECLARE MSK_SIGN " + inStrSign);
 
-            script.AppendLine("DECLARE MaxDst " + inDblMaxDst.ToString().Replace(",", "."));
-            script.AppendLine("DECLARE MaxAng " + inDblMaxAng.ToString().Replace(",", "."));
+            script.AppendLine("DECLARE MaxDst " + inDblMaxDst.ToString(CultureInfo.InvariantCulture));
+            script.AppendLine("DECLARE MaxAng " + inDblMaxAng.ToString(CultureInfo.InvariantCulture));
             script.AppendLine("DECLARE SelMode");
             script.AppendLine("DECLARE Exist");
             script.AppendLine(@"DECLARE ON ""On""");
@@ -700,8 +699,8 @@ namespace SYBETRO.PW
             param = "{" + qt + param + qt + "}";
             script.AppendLine("DECLARE Ref " + param);
 
-            script.AppendLine("DECLARE MaxDst " + inDblMaxDst.ToString().Replace(",", "."));
-            script.AppendLine("DECLARE MaxAng " + inDblMaxAng.ToString().Replace(",", "."));
+            script.AppendLine("DECLARE MaxDst " + inDblMaxDst.ToString(CultureInfo.InvariantCulture));
+            script.AppendLine("DECLARE MaxAng " + inDblMaxAng.ToString(CultureInfo.InvariantCulture));
 
             script.AppendLine("DECLARE SelMode");
             script.AppendLine(@"DECLARE ON ""On""");
@@ -761,8 +760,8 @@ namespace SYBETRO.PW
             param = "{" + qt + param + qt + "}";
             script.AppendLine("DECLARE Prim " + param);
 
-            script.AppendLine("DECLARE MaxDst " + inDblMaxDst.ToString().Replace(",", "."));
-            script.AppendLine("DECLARE MaxAng " + inDblMaxAng.ToString().Replace(",", "."));
+            script.AppendLine("DECLARE MaxDst " + inDblMaxDst.ToString(CultureInfo.InvariantCulture));
+            script.AppendLine("DECLARE MaxAng " + inDblMaxAng.ToString(CultureInfo.InvariantCulture));
 
             script.AppendLine("DECLARE SelMode");
             script.AppendLine(@"DECLARE ON ""On""");
