@@ -8,22 +8,12 @@ namespace SYBETRO.PW.Tests
 {
     public class ReadTests
     {
+        // The feature types the read knows, each feature named by its type.
+        private static readonly string[] Features = { "Circle", "Plane", "Point", "Cylinder", "Slot", "Rectangle", "Sphere", "Cone", "Distance", "Polygon", "Ellipse", "Angle", "Line" };
+
         // One object of every type the read knows; "cn" is in both custom measurement lists.
-        private const string EveryType = @"
-TREEVIEW FEATURE NAME ALL ( { ""ci"", ""pl"", ""pt"", ""cy"", ""sl"", ""re"", ""sp"", ""co"", ""di"", ""po"", ""el"", ""an"", ""li"" } )
-TREEVIEW FEATURE PROPERTIES TYPE ( ""Circle"", ""ci"" )
-TREEVIEW FEATURE PROPERTIES TYPE ( ""Plane"", ""pl"" )
-TREEVIEW FEATURE PROPERTIES TYPE ( ""Point"", ""pt"" )
-TREEVIEW FEATURE PROPERTIES TYPE ( ""Cylinder"", ""cy"" )
-TREEVIEW FEATURE PROPERTIES TYPE ( ""Slot"", ""sl"" )
-TREEVIEW FEATURE PROPERTIES TYPE ( ""Rectangle"", ""re"" )
-TREEVIEW FEATURE PROPERTIES TYPE ( ""Sphere"", ""sp"" )
-TREEVIEW FEATURE PROPERTIES TYPE ( ""Cone"", ""co"" )
-TREEVIEW FEATURE PROPERTIES TYPE ( ""Distance"", ""di"" )
-TREEVIEW FEATURE PROPERTIES TYPE ( ""Polygon"", ""po"" )
-TREEVIEW FEATURE PROPERTIES TYPE ( ""Ellipse"", ""el"" )
-TREEVIEW FEATURE PROPERTIES TYPE ( ""Angle"", ""an"" )
-TREEVIEW FEATURE PROPERTIES TYPE ( ""Line"", ""li"" )
+        private static readonly string EveryType = "TREEVIEW FEATURE NAME ALL ( { \"" + string.Join("\", \"", Features) + "\" } )\n"
+            + string.Concat(Features.Select(t => $"TREEVIEW FEATURE PROPERTIES TYPE ( \"{t}\", \"{t}\" )\n")) + @"
 TREEVIEW COMPARISON_POINT NAME ALL ( { ""cs"", ""cb"", ""ch"" } )
 TREEVIEW COMPARISON_POINT PROPERTIES TYPE ( ""Surface"", ""cs"" )
 TREEVIEW COMPARISON_POINT PROPERTIES TYPE ( ""Boundary"", ""cb"" )
@@ -48,17 +38,17 @@ TREEVIEW CUSTOM_MEASUREMENT QUALITATIVE NAME ALL ( { ""cn"", ""cq"" } )
         public void ReadGivesEveryObjectItsType()
         {
             Host.Start(EveryType);
-            Assert.Equal(new Dictionary<string, EObject.TYPE>
+            var expected = new[]
             {
-                ["ci"] = EObject.TYPE.CIRCLE, ["pl"] = EObject.TYPE.PLANE, ["pt"] = EObject.TYPE.POINT,
-                ["cy"] = EObject.TYPE.CYLINDER, ["sl"] = EObject.TYPE.SLOT, ["re"] = EObject.TYPE.RECTANGLE,
-                ["sp"] = EObject.TYPE.SPHERE, ["co"] = EObject.TYPE.CONE, ["di"] = EObject.TYPE.DISTANCE,
-                ["po"] = EObject.TYPE.POLYGON, ["el"] = EObject.TYPE.ELLIPSE, ["an"] = EObject.TYPE.ANGLE,
-                ["li"] = EObject.TYPE.LINE, ["cs"] = EObject.TYPE.COMPARISON_POINT, ["cb"] = EObject.TYPE.TRIM_POINT,
-                ["ch"] = EObject.TYPE.HEMMED_EDGE, ["xs"] = EObject.TYPE.CROSS_SECTION, ["fg"] = EObject.TYPE.FLUSH_GAP,
-                ["rf"] = EObject.TYPE.RPS_FEATURE_POINT, ["rs"] = EObject.TYPE.RPS_SURFACE_POINT,
-                ["cn"] = EObject.TYPE.NUMERICAL_CUSTOM_MEASUREMENT, ["cq"] = EObject.TYPE.QUALITATIVE_CUSTOM_MEASUREMENT,
-            }, Read());
+                EObject.TYPE.CIRCLE, EObject.TYPE.PLANE, EObject.TYPE.POINT, EObject.TYPE.CYLINDER, EObject.TYPE.SLOT, EObject.TYPE.RECTANGLE,
+                EObject.TYPE.SPHERE, EObject.TYPE.CONE, EObject.TYPE.DISTANCE, EObject.TYPE.POLYGON, EObject.TYPE.ELLIPSE, EObject.TYPE.ANGLE, EObject.TYPE.LINE,
+            }.Select((t, i) => (Features[i], t)).Concat(new[]
+            {
+                ("cs", EObject.TYPE.COMPARISON_POINT), ("cb", EObject.TYPE.TRIM_POINT), ("ch", EObject.TYPE.HEMMED_EDGE),
+                ("xs", EObject.TYPE.CROSS_SECTION), ("fg", EObject.TYPE.FLUSH_GAP), ("rf", EObject.TYPE.RPS_FEATURE_POINT), ("rs", EObject.TYPE.RPS_SURFACE_POINT),
+                ("cn", EObject.TYPE.NUMERICAL_CUSTOM_MEASUREMENT), ("cq", EObject.TYPE.QUALITATIVE_CUSTOM_MEASUREMENT),
+            });
+            Assert.Equal(expected.ToDictionary(e => e.Item1, e => e.Item2), Read());
         }
 
         // Features are always read (FEATURES is 0), and so are custom measurements.
@@ -70,8 +60,7 @@ TREEVIEW CUSTOM_MEASUREMENT QUALITATIVE NAME ALL ( { ""cn"", ""cq"" } )
         {
             Host.Start(EveryType);
             var names = Read(flags).Keys;
-            Assert.Equal(new[] { "ci", "pl", "pt", "cy", "sl", "re", "sp", "co", "di", "po", "el", "an", "li" }
-                .Concat(group.Split(',')).Concat(new[] { "cn", "cq" }).OrderBy(n => n), names.OrderBy(n => n));
+            Assert.Equal(Features.Concat(group.Split(',')).Concat(new[] { "cn", "cq" }).OrderBy(n => n), names.OrderBy(n => n));
         }
 
         // The name filter ignores case, and objects filtered out are not read.
@@ -79,12 +68,13 @@ TREEVIEW CUSTOM_MEASUREMENT QUALITATIVE NAME ALL ( { ""cn"", ""cq"" } )
         public void OnlyTheNamedObjectsAreRead()
         {
             Host.Start(EveryType);
-            Assert.Equal(new[] { "ci", "fg" }, Read(ERecoverObjects.ALL, new[] { "CI", "Fg" }).Keys.OrderBy(n => n));
-            Assert.Contains("MEASURE CONTROL NAME ALL GET ( names, \"ci\" )", Host.Sent);
-            Assert.DoesNotContain("MEASURE CONTROL NAME ALL GET ( names, \"pl\" )", Host.Sent);
+            Assert.Equal(new[] { "Circle", "fg" }, Read(ERecoverObjects.ALL, new[] { "CIRCLE", "Fg" }).Keys.OrderBy(n => n));
+            Assert.Contains("MEASURE CONTROL NAME ALL GET ( names, \"Circle\" )", Host.Sent);
+            Assert.DoesNotContain("MEASURE CONTROL NAME ALL GET ( names, \"Plane\" )", Host.Sent);
         }
 
-        // Objects of types the read does not know, or whose type the host does not give, are left out.
+        // Objects of types the read does not know or whose type the host does not give, custom
+        // measurements in neither list and MODS cross sections ("crs...BH...") are left out.
         [Fact]
         public void UnknownTypesAreLeftOut()
         {
@@ -118,6 +108,8 @@ TREEVIEW OBJECT PROPERTIES DIMENSION NOMINAL ( ""Y"", 20, ""c1"" )
 TREEVIEW OBJECT PROPERTIES DIMENSION NOMINAL ( ""Z"", 30, ""c1"" )
 TREEVIEW OBJECT PROPERTIES DIMENSION NOMINAL ( ""Diameter"", 8, ""c1"" )
 TREEVIEW OBJECT PROPERTIES DIMENSION MEASURED ( ""Diameter"", 8.02, ""c1"" )
+MEASURE CONTROL NAME ALL ( { ""Diameter"" }, ""c1"" )
+MEASURE CONTROL TOLERANCE_ZONE LIMITS ( ""Diameter"", 0.1, , , -0.05, ""c1"" )
 TREEVIEW FEATURE DISTANCE PROPERTIES SOURCE_FEATURE FEATURE ( ""c1"", ""d1"" )
 TREEVIEW FEATURE DISTANCE PROPERTIES SOURCE_FEATURE REFERENCE_FEATURE ( ""pl1"", ""d1"" )
 TREEVIEW OBJECT PROPERTIES DIMENSION MEASURED ( ""3D Distance"", 25.1, ""d1"" )
@@ -165,7 +157,7 @@ TREEVIEW CUSTOM_MEASUREMENT PROPERTIES POSITION ( 1, 2, 3, ""cn1"" )
 
             var circle = Get<ICircle>("c1");
             Assert.Equal(new Vec3D(10, 20, 30), circle.Position.Nominal);
-            Assert.Equal((8, 8.02), (circle.Diameter.Nominal, circle.Diameter.Measured));
+            Assert.Equal((8, 8.02, -0.05, 0.1), (circle.Diameter.Nominal, circle.Diameter.Measured, circle.Diameter.Tolerance.Lower, circle.Diameter.Tolerance.Upper));
 
             var distance = Get<PwDistance>("d1");
             Assert.Equal(("c1", "pl1", 25.1), (distance.FeatureName, distance.ReferenceFeatureName, distance.Distance3D.Measured));

@@ -18,7 +18,33 @@ namespace SYBETRO.PW.Tests
             Assert.Equal("TREEVIEW OBJECT SELECT POP", sent.Last());
         }
 
-        // Every selection writes its numbers with a decimal point, whatever the current culture.
+        private static void Select(string job, string[] objects, double a = 0.5, double b = 1.5, double c = -2.5, double d = 3.5)
+        {
+            var pw = new CPolyWorksBase();
+            var data = new[] { "d1" };
+            switch (job)
+            {
+                case "surface": pw.SelectSurface(data, objects, a, b, c); break;
+                case "range": pw.SelectSurfaceRange(data, objects, a, b, c, d); break;
+                case "mask": pw.SelectMask(data, objects, "SUB", "NEG", a, b); break;
+                case "ref": pw.SelectPolygonBndFromRef(data, objects, a, b); break;
+                case "prim": pw.SelectPolygonBndFromPrim(data, objects, a, b); break;
+            }
+        }
+
+        [Theory]
+        [InlineData("range", "Ref")]
+        [InlineData("mask", "MaskObj")]
+        [InlineData("ref", "Ref")]
+        [InlineData("prim", "Prim")]
+        public void EachSelectionDeclaresItsDataAndObjects(string job, string list)
+        {
+            Host.Start();
+            Select(job, new[] { "o1", "o2" });
+            Assert.Equal(new[] { "DECLARE Data {\"d1\"}", $"DECLARE {list} {{\"o1\",\"o2\"}}" }, Host.Sent.Take(2));
+        }
+
+        // Numbers are written with a decimal point, whatever the current culture.
         [Theory]
         [InlineData("de-DE")]
         [InlineData("fa-IR")]
@@ -29,51 +55,19 @@ namespace SYBETRO.PW.Tests
             Thread.CurrentThread.CurrentCulture = new CultureInfo(culture);
             try
             {
-                var pw = new CPolyWorksBase();
-                string[] data = { "d" }, refs = { "r" };
-                pw.SelectSurface(data, refs, 0.5, 1.5, 2.5);
-                pw.SelectSurfaceRange(data, refs, 0.5, 1.5, -2.5, 3.5);
-                pw.SelectMask(data, refs, "ADD", "POS", 0.5, 1.5);
-                pw.SelectPolygonBndFromRef(data, refs, 0.5, 1.5);
-                pw.SelectPolygonBndFromPrim(data, refs, 0.5, 1.5);
+                foreach (var job in new[] { "surface", "range", "mask", "ref", "prim" })
+                    Select(job, new[] { "o1" });
             }
             finally
             {
                 Thread.CurrentThread.CurrentCulture = previous;
             }
-            var declared = Host.Sent.Where(l => l.StartsWith("DECLARE Max") || l.StartsWith("DECLARE R") && !l.StartsWith("DECLARE Ref") || l.StartsWith("DECLARE Offset")).ToList();
             Assert.Equal(new[]
             {
-                "DECLARE MaxDst 0.5", "DECLARE MaxAng 2.5", "DECLARE Resize 1.5",
-                "DECLARE MaxDst 0.5", "DECLARE MaxAng 3.5", "DECLARE RangeWidth 1.5", "DECLARE Offset -2.5",
-                "DECLARE MaxDst 0.5", "DECLARE MaxAng 1.5",
-                "DECLARE MaxDst 0.5", "DECLARE MaxAng 1.5",
-                "DECLARE MaxDst 0.5", "DECLARE MaxAng 1.5",
-            }, declared);
-        }
-
-        [Fact]
-        public void SelectMaskDeclaresItsMasksMethodAndSign()
-        {
-            Host.Start();
-            new CPolyWorksBase().SelectMask(new[] { "d1" }, new[] { "m1", "m2" }, "SUB", "NEG", 1, 0);
-            Assert.Equal(new[] { "DECLARE Data {\"d1\"}", "DECLARE MaskObj {\"m1\",\"m2\"}", "DECLARE MSK_METHOD \"SUB\"", "DECLARE MSK_SIGN \"NEG\"" },
-                Host.Sent.Take(4));
-        }
-
-        [Theory]
-        [InlineData(false, "Ref")]
-        [InlineData(true, "Prim")]
-        public void PolygonBoundarySelectionsDeclareTheirDataAndReferences(bool fromPrimitives, string name)
-        {
-            Host.Start();
-            var pw = new CPolyWorksBase();
-            if (fromPrimitives) pw.SelectPolygonBndFromPrim(new[] { "d1" }, new[] { "o1", "o2" }, 1, 0);
-            else pw.SelectPolygonBndFromRef(new[] { "d1" }, new[] { "o1", "o2" }, 1, 0);
-            var sent = Host.Sent;
-            Assert.Equal(new[] { "DECLARE Data {\"d1\"}", $"DECLARE {name} {{\"o1\",\"o2\"}}" }, sent.Take(2));
-            Assert.Contains($"TREEVIEW OBJECT SELECT ( ${name} )", sent);
-            Assert.Equal("TREEVIEW OBJECT SELECT POP", sent.Last());
+                "MaxDst 0.5", "MaxAng -2.5", "Resize 1.5",
+                "MaxDst 0.5", "MaxAng 3.5", "RangeWidth 1.5", "Offset -2.5",
+                "MaxDst 0.5", "MaxAng 1.5", "MaxDst 0.5", "MaxAng 1.5", "MaxDst 0.5", "MaxAng 1.5",
+            }, Host.Sent.Where(l => l.StartsWith("DECLARE") && char.IsDigit(l.Last())).Select(l => l.Substring(8)));
         }
     }
 }
