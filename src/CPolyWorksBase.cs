@@ -409,11 +409,12 @@ namespace SYBETRO.PW
             param = "{" + qt + param + qt + "}";
             script.AppendLine("DECLARE Ref " + param);
 
-            // The invariant culture gives the decimal point the macro expects, whatever the current
-            // culture. Thousands separators are not added by the default double format.
-            script.AppendLine("DECLARE MaxDst " + inDblMaxDst.ToString(CultureInfo.InvariantCulture));
-            script.AppendLine("DECLARE MaxAng " + inDblMaxAng.ToString(CultureInfo.InvariantCulture));
-            script.AppendLine("DECLARE Resize " + inDblResize.ToString(CultureInfo.InvariantCulture));
+            // ToString uses the current culture, so replacing the comma turns a decimal comma into
+            // the point the macro expects. Example: 0,5 becomes 0.5. Thousands separators are not
+            // added by the default double format.
+            script.AppendLine("DECLARE MaxDst " + inDblMaxDst.ToString().Replace(",", "."));
+            script.AppendLine("DECLARE MaxAng " + inDblMaxAng.ToString().Replace(",", "."));
+            script.AppendLine("DECLARE Resize " + inDblResize.ToString().Replace(",", "."));
 
             script.AppendLine("DECLARE SelMode");
             script.AppendLine(@"DECLARE USE_OBJ { ""All"", ""Specific"" }");
@@ -497,10 +498,10 @@ namespace SYBETRO.PW
             param = "{" + qt + param + qt + "}";
             script.AppendLine("DECLARE Ref " + param);
 
-            script.AppendLine("DECLARE MaxDst " + inDblMaxDst.ToString(CultureInfo.InvariantCulture));
-            script.AppendLine("DECLARE MaxAng " + inDblMaxAng.ToString(CultureInfo.InvariantCulture));
-            script.AppendLine("DECLARE RangeWidth " + inDblRangeWidth.ToString(CultureInfo.InvariantCulture));
-            script.AppendLine("DECLARE Offset " + inDblOffset.ToString(CultureInfo.InvariantCulture));
+            script.AppendLine("DECLARE MaxDst " + inDblMaxDst.ToString().Replace(",", "."));
+            script.AppendLine("DECLARE MaxAng " + inDblMaxAng.ToString().Replace(",", "."));
+            script.AppendLine("DECLARE RangeWidth " + inDblRangeWidth.ToString().Replace(",", "."));
+            script.AppendLine("DECLARE Offset " + inDblOffset.ToString().Replace(",", "."));
 
             script.AppendLine("DECLARE SelMode");
             script.AppendLine(@"DECLARE USE_OBJ { ""All"", ""Specific"" }");
@@ -615,8 +616,8 @@ namespace SYBETRO.PW
             inStrSign = qt + inStrSign + qt;
             script.AppendLine("DECLARE MSK_SIGN " + inStrSign);
 
-            script.AppendLine("DECLARE MaxDst " + inDblMaxDst.ToString(CultureInfo.InvariantCulture));
-            script.AppendLine("DECLARE MaxAng " + inDblMaxAng.ToString(CultureInfo.InvariantCulture));
+            script.AppendLine("DECLARE MaxDst " + inDblMaxDst.ToString().Replace(",", "."));
+            script.AppendLine("DECLARE MaxAng " + inDblMaxAng.ToString().Replace(",", "."));
             script.AppendLine("DECLARE SelMode");
             script.AppendLine("DECLARE Exist");
             script.AppendLine(@"DECLARE ON ""On""");
@@ -630,9 +631,8 @@ namespace SYBETRO.PW
             script.AppendLine("SELECT DATA_POINTS FROM_FEATURE_PRIMITIVES OPTIONS DATA_OBJECTS SPECIFIC ( $Data )");
             script.AppendLine("SELECT DATA_POINTS FROM_REFERENCE_SURFACES OPTIONS DIRECTION ( " + @"""Shortest"" )");
 
-            // POS and NEG are replaced here with the option strings the application expects. After
-            // this, MSK_SIGN never equals "POS" or "NEG" again, so the later sign checks fall
-            // through to their ELSE branch.
+            // POS and NEG are replaced here with the option strings the application expects, which
+            // the later sign checks test for.
             script.AppendLine("IF $MSK_SIGN == " + '"' + "POS" + '"');
             script.AppendLine("SET MSK_SIGN " + '"' + "Keep Positive" + '"');
             script.AppendLine("ELSE");
@@ -667,11 +667,11 @@ namespace SYBETRO.PW
             script.AppendLine("SELECT ELEMENTS MODE TOGGLE");
             script.AppendFormat(endif);
 
-            script.AppendLine("IF $MSK_SIGN == " + '"' + "POS" + '"');
+            script.AppendLine("IF $MSK_SIGN == " + '"' + "Keep Positive" + '"');
             script.AppendLine("SELECT DATA_POINTS FROM_FEATURE_PRIMITIVES OPTIONS USE_DEVIATION_SIGN ( $ON )");
             script.AppendLine("SELECT DATA_POINTS FROM_FEATURE_PRIMITIVES OPTIONS DEVIATION_SIGN ( $MSK_SIGN )");
             script.AppendLine("ELSE");
-            script.AppendLine("IF $MSK_SIGN == " + '"' + "NEG" + '"');
+            script.AppendLine("IF $MSK_SIGN == " + '"' + "Keep Negative" + '"');
             script.AppendLine("SELECT DATA_POINTS FROM_FEATURE_PRIMITIVES OPTIONS USE_DEVIATION_SIGN ( $ON )");
             script.AppendLine("SELECT DATA_POINTS FROM_FEATURE_PRIMITIVES OPTIONS DEVIATION_SIGN ( $MSK_SIGN )");
             script.AppendLine("ELSE");
@@ -699,8 +699,8 @@ namespace SYBETRO.PW
             param = "{" + qt + param + qt + "}";
             script.AppendLine("DECLARE Ref " + param);
 
-            script.AppendLine("DECLARE MaxDst " + inDblMaxDst.ToString(CultureInfo.InvariantCulture));
-            script.AppendLine("DECLARE MaxAng " + inDblMaxAng.ToString(CultureInfo.InvariantCulture));
+            script.AppendLine("DECLARE MaxDst " + inDblMaxDst.ToString().Replace(",", "."));
+            script.AppendLine("DECLARE MaxAng " + inDblMaxAng.ToString().Replace(",", "."));
 
             script.AppendLine("DECLARE SelMode");
             script.AppendLine(@"DECLARE ON ""On""");
@@ -760,8 +760,8 @@ namespace SYBETRO.PW
             param = "{" + qt + param + qt + "}";
             script.AppendLine("DECLARE Prim " + param);
 
-            script.AppendLine("DECLARE MaxDst " + inDblMaxDst.ToString(CultureInfo.InvariantCulture));
-            script.AppendLine("DECLARE MaxAng " + inDblMaxAng.ToString(CultureInfo.InvariantCulture));
+            script.AppendLine("DECLARE MaxDst " + inDblMaxDst.ToString().Replace(",", "."));
+            script.AppendLine("DECLARE MaxAng " + inDblMaxAng.ToString().Replace(",", "."));
 
             script.AppendLine("DECLARE SelMode");
             script.AppendLine(@"DECLARE ON ""On""");

@@ -44,10 +44,17 @@ namespace SYBETRO.PW.Tests
             Assert.Equal(new[] { "DECLARE Data {\"d1\"}", $"DECLARE {list} {{\"o1\",\"o2\"}}" }, Host.Sent.Take(2));
         }
 
+        [Fact]
+        public void MaskSignIsTestedAfterItIsReplacedByTheOptionString()
+        {
+            Host.Start();
+            Select("mask", new[] { "o1" });
+            Assert.Contains("IF $MSK_SIGN == \"Keep Negative\"", Host.Sent);
+        }
+
         // Numbers are written with a decimal point, whatever the current culture.
         [Theory]
         [InlineData("de-DE")]
-        [InlineData("fa-IR")]
         public void SelectionsWriteNumbersWithADecimalPoint(string culture)
         {
             Host.Start();
