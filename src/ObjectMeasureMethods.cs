@@ -58,10 +58,13 @@ namespace SYBETRO.PW
         /// </summary>
         public static void Init(string measureMethodsDir, Version pwVersion)
         {
+            // VwMeasMethods is built again from what this call registers.
+            VwMeasMethods.Reset();
             // Below major version 19 nothing is registered, so the directory stays unset and
             // VwMeasMethods resolves to an empty set.
             if (pwVersion.Major < 19)
             {
+                _vwMeasureMethods.Clear();
                 return;
             }
 

@@ -376,12 +376,10 @@ namespace SYBETRO.PW.PWObjects
 
             if (pwObjMirrored is ICylinder cylinder)
             {
-                // Cylinder points and directions are mirrored in place on the copied vectors,
-                // including measured values.
+                // Cylinder midpoints are mirrored in place on the copied vectors, including
+                // measured values; the direction is the cylinder's normal, mirrored above.
                 cylinder.MidPoint.Nominal.MirrorByZXPlane();
                 cylinder.MidPoint.Measured.MirrorByZXPlane();
-                cylinder.Direction.Nominal.MirrorByZXPlane();
-                cylinder.Direction.Measured.MirrorByZXPlane();
             }
 
             return pwObjMirrored;
@@ -499,8 +497,8 @@ namespace SYBETRO.PW.PWObjects
                             opr.ObjName = sName;
                         }
 
-                        //update SubObjects
-                        if (mirroredObject.SubObjects != null)
+                        //update SubObjects (an RPS point's only sub object is its bound object, renamed above)
+                        if (mirroredObject.SubObjects != null && mirroredObject.GetPwType() != EObject.TYPE.RPS_FEATURE_POINT)
                             foreach (var sub in mirroredObject.SubObjects)
                             {
                                 ProcessMirroredName(ref sub.Name, false, isEvlelix);
