@@ -131,9 +131,10 @@ namespace PwExample
                 case "mirror":
                 {
                     var mirrored = CD3DClass.CreateMirrorObject(Read().GetObject(a[0]));
-                    var name = mirrored.Name;
+                    var name = a[0];
                     CD3DClass.ProcessMirroredName(ref name, false, false);
-                    return "mirrored name " + name + ": " + Describe(new[] { mirrored });
+                    return "mirrored name " + name + ": " + Describe(new[] { mirrored })
+                        + (mirrored is INormalDirObject n ? $" normal {n.Normal.Nominal}" : "") + ", OPR " + mirrored.GetCPVal(ObjectCustomProperties.OprString);
                 }
                 case "left-right":
                 {
@@ -144,6 +145,8 @@ namespace PwExample
                 case "post-parse":
                 {
                     var objects = Read();
+                    // A plan parser hands the storage its object factory.
+                    objects.ObjectsFactory = new PwObjectsFactory { CreationOptions = new ObjectCreationOptions { Storage = objects } };
                     objects.PostParse(Enum<EInspectionMode>(a[0]));
                     return Describe(objects.PwObjects);
                 }
@@ -151,7 +154,8 @@ namespace PwExample
                     return string.Join(", ", ObjectMeasureMethods.VwMeasMethods.Value.Keys) + "; " + a[0] + " is proper: " + ObjectMeasureMethods.IsProperVwMeasureMethod(a[0]);
                 case "rename":
                     new RenameOrder(a[0], a[1]).Do();
-                    return "renamed " + a[0] + " -> " + a[1];
+                    Command.TreeviewObjectPropertiesNameGet(out var renamed).Execute();
+                    return "renamed " + a[0] + " -> " + renamed.Value;
                 default:
                     return "unknown job: " + job;
             }
