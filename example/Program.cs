@@ -73,6 +73,9 @@ namespace PwExample
                     PolyWorksStandIn.Clear();
                     PolyWorksStandIn.LoadState(a[0]);
                     var plan = new CPWMeasure().RecoverObjects();
+                    // A plan parser hands the objects over with their custom properties.
+                    foreach (var o in plan.PwObjects.OfType<PwObjectBase>())
+                        o.ReadCpValues(ObjectCp.Properties);
                     PolyWorksStandIn.Clear();
                     PolyWorksStandIn.LoadState(stateFile);
                     CPolyWorksBase.CreateLayers = a.Length > 4 && bool.Parse(a[4]);

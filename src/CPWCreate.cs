@@ -272,6 +272,7 @@ namespace SYBETRO.PW
                 case PwObjAction.Copy:
                     return new CopyObjectDispatcher(obj);
                 case PwObjAction.Skip:
+                case PwObjAction.Ask:
                     return new SkipObjectDispatcher(obj);
                 case PwObjAction.Update:
                     return new UpdateObjectDispatcher(obj);
@@ -284,8 +285,8 @@ namespace SYBETRO.PW
                 case PwObjAction.Delete:
                     return new DeleteObjectDispatcher(obj);
                 default:
-                    // For Ask or an unknown action no dispatcher is made, and CreateObject would
-                    // then fail on the null dispatcher.
+                    // An object still at Ask (left undecided) is skipped. For an unknown action no
+                    // dispatcher is made.
                     return null;
             }
         }

@@ -1,0 +1,167 @@
+using System.Linq;
+using PwExample;
+using SYBETRO.PW.CustomProperties;
+using SYBETRO.PW.PWObjects;
+using Xunit;
+
+namespace SYBETRO.PW.Tests
+{
+    public class ImportTests
+    {
+        /// <summary>The host's installed object measurement scripts (none), asked for at every import.</summary>
+        private const string Scripts = "MACRO_SCRIPT NAME ALL ( \"Object Measurement\", { } )\n";
+
+        /// <summary>As the example: reads the plan's objects from the plan state (with their custom
+        /// properties), then builds them in the project state.</summary>
+        private static CD3DClass Import(string plan, string project, PwObjAction action,
+            ECreationTarget target = ECreationTarget.CURRENT_PIECE)
+        {
+            Host.Start(plan);
+            var objects = new CPWMeasure().RecoverObjects();
+            foreach (var o in objects.PwObjects.OfType<PwObjectBase>())
+                o.ReadCpValues(ObjectCp.Properties);
+            Host.Start(Scripts + project);
+            new CPWCreate(objects).BuildObjectsWithinPw(new KeepDefaultActions(), action, EInspectionMode.STANDARD, target);
+            return objects;
+        }
+
+        /// <summary>State lines of a feature: its type, its nominal primitive and nominal dimensions ("X=1;Y=2").</summary>
+        private static string Feature(string type, string name, string dims)
+            => $"TREEVIEW FEATURE PROPERTIES TYPE ( \"{type}\", \"{name}\" )\nTREEVIEW NAME EXIST ( \"{name}_nom\", 1 )\n" + Dims(name, dims);
+
+        /// <summary>State lines of a surface comparison point at xyz with normal ijk, relative to another one if given.</summary>
+        private static string Cp(string name, string xyz, string ijk = "0, 0, 1", string relative = null)
+        {
+            var p = xyz.Split(',');
+            return $"TREEVIEW COMPARISON_POINT PROPERTIES TYPE ( \"Surface\", \"{name}\" )\nTREEVIEW NAME EXIST ( \"{name}\", 1 )\n"
+                   + $"TREEVIEW COMPARISON_POINT PROPERTIES USE_OFFSET ( \"{(relative == null ? "Off" : "On")}\", \"{name}\" )\n"
+                   + (relative == null ? "" : $"TREEVIEW COMPARISON_POINT PROPERTIES OFFSET RELATIVE ( \"{relative}\", \"{name}\" )\n")
+                   + $"TREEVIEW COMPARISON_POINT PROPERTIES SURFACE_NORMAL ( {ijk}, \"{name}\" )\n"
+                   + Dims(name, $"Surface Point X={p[0]};Surface Point Y={p[1]};Surface Point Z={p[2]}");
+        }
+
+        private static string Dims(string name, string dims) => string.Concat(dims.Split(';').Select(d => d.Split('='))
+            .Select(d => $"TREEVIEW OBJECT PROPERTIES DIMENSION NOMINAL ( \"{d[0]}\", {d[1]}, \"{name}\" )\n"));
+
+        /// <summary>The lines sent that write (not the queries).</summary>
+        private static System.Collections.Generic.List<string> Written()
+            => Host.Sent.Where(l => !l.Contains(" GET ") && !l.StartsWith("TREEVIEW NAME EXIST")).ToList();
+
+        private static string Set(string name, string set)
+            => $"TREEVIEW OBJECT PROPERTIES CUSTOM ( \"SYBETRO.SET\", \"{set}\", \"{name}\" )\n";
+
+        private const string C1 = "X=10;Y=20;Z=30;I=0;J=0;K=1;Diameter=8";
+
+        /// <summary>A plan with the circle c1 in the set "Holes".</summary>
+        private static readonly string CircleC1 = "TREEVIEW FEATURE NAME ALL ( { \"c1\" } )\nEDIT OBJECT CUSTOM_PROPERTIES NAME ALL ( { \"SYBETRO.SET\" } )\n"
+                                                  + Feature("Circle", "c1", C1) + Set("c1", "Holes");
+
+        [Theory]
+        [InlineData(ECreationTarget.CURRENT_PIECE)]
+        [InlineData(ECreationTarget.NEW_PIECE)]
+        public void CreateBuildsNewObjectsInTheTargetPiece(ECreationTarget target)
+        {
+            Import("TREEVIEW FEATURE NAME ALL ( { \"c1\", \"pl1\" } )\n"
+                   + Feature("Circle", "c1", C1)
+                   + Feature("Plane", "pl1", "Centroid X=0;Centroid Y=0;Centroid Z=5;I=0;J=0;K=1")
+                   + "TREEVIEW COMPARISON_POINT NAME ALL ( { \"cp1\" } )\n" + Cp("cp1", "1, 2, 3"),
+                "", PwObjAction.Create, target);
+
+            var sent = Host.Sent;
+            var circle = sent.IndexOf("FEATURE PRIMITIVE CIRCLE CREATE ( 10, 20, 30, 0, 0, 1, 4, \"Nominal\", \"c1\" )");
+            Assert.True(circle >= 0);
+            Assert.Contains("FEATURE PRIMITIVE PLANE CREATE FROM_POINT_AND_NORMAL ( 0, 0, 5, 0, 0, 1, \"Nominal\", \"pl1\", , , 4 )", sent);
+            Assert.Contains("MEASURE COMPARISON_POINT SURFACE CREATE NUMERICALLY ( 1, 2, 3, \"cp1\", 0, 0, 1 )", sent);
+            var newPiece = sent.IndexOf("PIECE NEW ()");
+            Assert.Equal(target == ECreationTarget.NEW_PIECE, newPiece >= 0 && newPiece < circle);
+        }
+
+        [Theory]
+        [InlineData(PwObjAction.Update, "TREEVIEW PRIMITIVE CIRCLE PROPERTIES CENTER ( 10, 20, 30, \"c1_nom\" )", null)]
+        [InlineData(PwObjAction.UpdateWithoutNominal, "TREEVIEW OBJECT PROPERTIES CUSTOM ( \"SYBETRO.SET\", \"Holes\", \"c1\" )", "TREEVIEW PRIMITIVE")]
+        [InlineData(PwObjAction.UpdateOnlyCustomProperties, "TREEVIEW OBJECT PROPERTIES CUSTOM ( \"SYBETRO.SET\", \"Holes\", \"c1\" )", "SYBETRO.VERSION")]
+        [InlineData(PwObjAction.Skip, null, "\"c1")]
+        [InlineData(PwObjAction.Create, null, "\"c1")]
+        public void ExistingObjectIsHandledByTheAction(PwObjAction action, string expected, string notExpected)
+        {
+            Import(CircleC1, "TREEVIEW NAME EXIST ( \"c1\", 1 )\nTREEVIEW NAME EXIST ( \"c1_nom\", 1 )\n"
+                             + "TREEVIEW PRIMITIVE CIRCLE PROPERTIES IN_SPACE_ORIENTATION ( \"Internal\", \"c1_nom\" )\n", action);
+
+            var written = Written();
+            Assert.DoesNotContain(written, l => l.StartsWith("FEATURE PRIMITIVE CIRCLE CREATE"));
+            if (expected != null)
+                Assert.Contains(expected, written);
+            if (notExpected != null)
+                Assert.DoesNotContain(written, l => l.Contains(notExpected));
+        }
+
+        [Fact]
+        public void UpdateOnlyCustomPropertiesDoesNotCreateNewObjects()
+        {
+            Import(CircleC1, "", PwObjAction.UpdateOnlyCustomProperties);
+            Assert.DoesNotContain(Written(), l => l.Contains("\"c1\""));
+        }
+
+        [Theory]
+        [InlineData(PwObjAction.Copy, "MEASURE COMPARISON_POINT SURFACE CREATE NUMERICALLY ( 1, 2, 4, \"cp1_1\", 0, 0, 1 )")]
+        [InlineData(PwObjAction.Ask, null)]
+        public void CopyAndAskCompareWithTheExistingObjects(PwObjAction action, string copy)
+        {
+            // cp1 moved, cp2 is new; the existing cp9 is not in the plan and lies elsewhere, so no
+            // rename is proposed.
+            Import("TREEVIEW COMPARISON_POINT NAME ALL ( { \"cp1\", \"cp2\" } )\n" + Cp("cp1", "1, 2, 4") + Cp("cp2", "5, 5, 5"),
+                "TREEVIEW COMPARISON_POINT NAME ALL ( { \"cp1\", \"cp9\" } )\n" + Cp("cp1", "1, 2, 3") + Cp("cp9", "90, 90, 90"),
+                action);
+
+            var created = Host.Sent.Where(l => l.StartsWith("MEASURE COMPARISON_POINT SURFACE CREATE")).ToList();
+            Assert.Equal(new[] { "MEASURE COMPARISON_POINT SURFACE CREATE NUMERICALLY ( 5, 5, 5, \"cp2\", 0, 0, 1 )", copy }.Where(l => l != null),
+                created.OrderBy(l => l.Length));
+            Assert.DoesNotContain(Host.Sent, l => l.StartsWith("TREEVIEW COMPARISON_POINT SURFACE PROPERTIES POINT") || l.StartsWith("EDIT OBJECT DELETE"));
+        }
+
+        [Fact]
+        public void CreateLayersCreatesOneLayerPerSetNotYetListed()
+        {
+            CPolyWorksBase.CreateLayers = true;
+            try
+            {
+                Import("TREEVIEW FEATURE NAME ALL ( { \"c1\", \"pl1\" } )\nEDIT OBJECT CUSTOM_PROPERTIES NAME ALL ( { \"SYBETRO.SET\" } )\n"
+                       + Feature("Circle", "c1", C1) + Set("c1", "Holes")
+                       + Feature("Plane", "pl1", "Centroid X=0;Centroid Y=0;Centroid Z=5;I=0;J=0;K=1") + Set("pl1", "Surfaces")
+                       + "TREEVIEW COMPARISON_POINT NAME ALL ( { \"cp1\" } )\n" + Cp("cp1", "1, 2, 3") + Set("cp1", "Holes"),
+                    "LAYER NAME ALL ( { \"Surfaces\" } )\n", PwObjAction.Create);
+            }
+            finally
+            {
+                CPolyWorksBase.CreateLayers = false;
+            }
+
+            Assert.Equal(new[] { "LAYER CREATE ( \"Holes\" )" }, Host.Sent.Where(l => l.StartsWith("LAYER CREATE")));
+            Assert.Contains("TREEVIEW OBJECT PROPERTIES LAYER ( \"Holes\", { \"cp1\" } )", Host.Sent);
+            Assert.Contains("TREEVIEW OBJECT PROPERTIES LAYER ( \"Surfaces\", { \"pl1\" } )", Host.Sent);
+        }
+
+        [Fact]
+        public void ObjectsAreCreatedAfterTheObjectsTheyDependOn()
+        {
+            // cp2 is measured relative to cp1 and d1 is the distance from c1 to cp1; both are listed first.
+            Import("TREEVIEW FEATURE NAME ALL ( { \"d1\", \"c1\" } )\n"
+                   + "TREEVIEW FEATURE PROPERTIES TYPE ( \"Distance\", \"d1\" )\n"
+                   + "TREEVIEW FEATURE DISTANCE PROPERTIES SOURCE_FEATURE FEATURE ( \"c1\", \"d1\" )\n"
+                   + "TREEVIEW FEATURE DISTANCE PROPERTIES SOURCE_FEATURE REFERENCE_FEATURE ( \"cp1\", \"d1\" )\n"
+                   + Feature("Circle", "c1", C1)
+                   + "TREEVIEW COMPARISON_POINT NAME ALL ( { \"cp2\", \"cp1\" } )\n" + Cp("cp2", "4, 5, 6", relative: "cp1") + Cp("cp1", "1, 2, 3"),
+                "", PwObjAction.Create);
+
+            var sent = Host.Sent.ToList();
+            int At(string line) => sent.IndexOf(line);
+            Assert.InRange(At("MEASURE COMPARISON_POINT SURFACE CREATE NUMERICALLY ( 1, 2, 3, \"cp1\", 0, 0, 1 )"), 0,
+                At("MEASURE COMPARISON_POINT SURFACE CREATE NUMERICALLY ( 4, 5, 6, \"cp2\", 0, 0, 1 )") - 1);
+            Assert.Contains("TREEVIEW COMPARISON_POINT PROPERTIES OFFSET RELATIVE ( \"cp1\", { \"cp2\" } )", sent);
+            // A comparison point is linked through a point made from it.
+            Assert.InRange(At("FEATURE PRIMITIVE CIRCLE CREATE ( 10, 20, 30, 0, 0, 1, 4, \"Nominal\", \"c1\" )"), 0,
+                At("FEATURE PRIMITIVE POINT FROM_COMPARISON_POINTS ( , , , \"cp1_PT\" )") - 1);
+            Assert.InRange(At("FEATURE DISTANCE CREATE ( \"c1\", \"cp1_PT\", \"d1\" )"), At("FEATURE PRIMITIVE POINT FROM_COMPARISON_POINTS ( , , , \"cp1_PT\" )") + 1, sent.Count);
+        }
+    }
+}
