@@ -114,9 +114,37 @@ namespace SYBETRO.PW.Tests
                 action);
 
             var created = Host.Sent.Where(l => l.StartsWith("MEASURE COMPARISON_POINT SURFACE CREATE")).ToList();
-            Assert.Equal(new[] { "MEASURE COMPARISON_POINT SURFACE CREATE NUMERICALLY ( 5, 5, 5, \"cp2\", 0, 0, 1 )", copy }.Where(l => l != null),
-                created.OrderBy(l => l.Length));
+            Assert.Contains("MEASURE COMPARISON_POINT SURFACE CREATE NUMERICALLY ( 5, 5, 5, \"cp2\", 0, 0, 1 )", created);
+            Assert.Equal(copy == null ? 1 : 2, created.Count);
+            if (copy != null)
+                Assert.Contains(copy, created);
             Assert.DoesNotContain(Host.Sent, l => l.StartsWith("TREEVIEW COMPARISON_POINT SURFACE PROPERTIES POINT") || l.StartsWith("EDIT OBJECT DELETE"));
+        }
+
+        [Fact]
+        public void AnObjectOfAnotherTypeWithTheSameNameIsCopied()
+        {
+            Import(CircleC1, "TREEVIEW COMPARISON_POINT NAME ALL ( { \"c1\" } )\n" + Cp("c1", "10, 20, 30"), PwObjAction.Ask);
+            Assert.Contains("FEATURE PRIMITIVE CIRCLE CREATE ( 10, 20, 30, 0, 0, 1, 4, \"Nominal\", \"c1_1\" )", Host.Sent);
+        }
+
+        [Theory]
+        [InlineData("TREEVIEW COMPARISON_POINT NAME ALL ( { \"he1\" } )\nTREEVIEW COMPARISON_POINT PROPERTIES TYPE ( \"Hemmed edge\", \"he1\" )\n"
+                    + "TREEVIEW NAME EXIST ( \"he1\", 1 )\nTREEVIEW COMPARISON_POINT PROPERTIES USE_OFFSET ( \"Off\", \"he1\" )\n"
+                    + "TREEVIEW OBJECT PROPERTIES DIMENSION NOMINAL ( \"Edge Point X\", 1, \"he1\" )\n"
+                    + "TREEVIEW OBJECT PROPERTIES DIMENSION NOMINAL ( \"Edge Point Y\", 2, \"he1\" )\n"
+                    + "TREEVIEW OBJECT PROPERTIES DIMENSION NOMINAL ( \"Edge Point Z\", 3, \"he1\" )\n"
+                    + "TREEVIEW COMPARISON_POINT TRIM PROPERTIES EDGE_VECTOR ( 1, 0, 0, \"he1\" )\n",
+            "MEASURE COMPARISON_POINT TRIM CREATE NUMERICALLY ( 1, 2, 3, \"he1\", 1, 0, 0 )")]
+        [InlineData("TREEVIEW GAUGE FLUSH_AND_GAP NAME ALL ( { \"fg1\" } )\n"
+                    + "TREEVIEW GAUGE FLUSH_AND_GAP PROPERTIES POSITION ( 7, 8, 9, \"fg1\" )\n"
+                    + "TREEVIEW GAUGE FLUSH_AND_GAP PROPERTIES NORMAL ( 0, 0, 1, \"fg1\" )\n"
+                    + "TREEVIEW GAUGE FLUSH_AND_GAP PROPERTIES HEIGHT_VECTOR ( 0, 1, 0, \"fg1\" )\n",
+            "MEASURE GAUGE FLUSH_AND_GAP CREATE ( 7, 8, 9, 0, 0, 1, \"fg1\", 0, 1, 0, 0, 0, \"Off\", 0, 0, 0, 0, 0, 0 )")]
+        public void HemmedEdgesAndFlushGapGaugesAreCreated(string plan, string creation)
+        {
+            Import(plan, "", PwObjAction.Create);
+            Assert.Contains(creation, Host.Sent);
         }
 
         [Fact]
