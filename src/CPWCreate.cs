@@ -272,6 +272,7 @@ namespace SYBETRO.PW
                 case PwObjAction.Copy:
                     return new CopyObjectDispatcher(obj);
                 case PwObjAction.Skip:
+                // An object still at Ask (left undecided) is skipped.
                 case PwObjAction.Ask:
                     return new SkipObjectDispatcher(obj);
                 case PwObjAction.Update:
@@ -285,8 +286,8 @@ namespace SYBETRO.PW
                 case PwObjAction.Delete:
                     return new DeleteObjectDispatcher(obj);
                 default:
-                    // An object still at Ask (left undecided) is skipped. For an unknown action no
-                    // dispatcher is made.
+                    // For an unknown action no dispatcher is made, and CreateObject would then fail on
+                    // the null dispatcher.
                     return null;
             }
         }
