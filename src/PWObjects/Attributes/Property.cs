@@ -59,7 +59,13 @@ namespace SYBETRO.PW.PWObjects.Attributes
 
         protected abstract Command ValueCommandGet(bool nominal);
 
-        protected abstract Command ValueCommandSet(bool nominal);
+        /// <summary>
+        /// Properties are read from the application only, so by default there is nothing to write.
+        /// </summary>
+        protected virtual Command ValueCommandSet(bool nominal)
+        {
+            return null;
+        }
 
         public abstract string GetName();
 

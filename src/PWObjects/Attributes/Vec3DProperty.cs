@@ -106,14 +106,6 @@ namespace SYBETRO.PW.PWObjects.Attributes
             Measured.k = e.NewValue;
         }
 
-        /// <summary>
-        /// Read only from the application, as a string property: nothing to write.
-        /// </summary>
-        protected override Command ValueCommandSet(bool nominal)
-        {
-            return null;
-        }
-
         public override string GetName()
         {
             return m_Name;
