@@ -149,8 +149,6 @@ namespace PwExample
                 case "post-parse":
                 {
                     var objects = Read();
-                    // A plan parser hands the storage its object factory.
-                    objects.ObjectsFactory = new PwObjectsFactory { CreationOptions = new ObjectCreationOptions { Storage = objects } };
                     objects.PostParse(Enum<EInspectionMode>(a[0]));
                     return Describe(objects.PwObjects);
                 }

@@ -323,6 +323,7 @@ namespace SYBETRO.PW
                 // therefore means no new, changed or removed objects.
                 if (actions.Count == 0)
                 {
+                    RefreshEnable(true);
                     SYBETROTools.ShowInfoMsg(Resources.NoChanges);
                     return; //Nothing to do
                 }

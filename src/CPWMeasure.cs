@@ -33,6 +33,7 @@ namespace SYBETRO.PW
             _storage = new CD3DClass();
             var options = new ObjectCreationOptions {IsParsed = false, Storage = _storage};
             _objectsFactory = new PwObjectsFactory {CreationOptions = options};
+            _storage.ObjectsFactory = _objectsFactory;
         }
 
         /// <summary>

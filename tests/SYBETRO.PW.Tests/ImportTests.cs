@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using System.Windows.Forms;
 using PwExample;
 using SYBETRO.PW.CustomProperties;
 using SYBETRO.PW.PWObjects;
@@ -12,16 +14,17 @@ namespace SYBETRO.PW.Tests
         private const string Scripts = "MACRO_SCRIPT NAME ALL ( \"Object Measurement\", { } )\n";
 
         /// <summary>As the example: reads the plan's objects from the plan state (with their custom
-        /// properties), then builds them in the project state.</summary>
+        /// properties, and what else the plan parser hands over), then builds them in the project state.</summary>
         private static CD3DClass Import(string plan, string project, PwObjAction action,
-            ECreationTarget target = ECreationTarget.CURRENT_PIECE)
+            ECreationTarget target = ECreationTarget.CURRENT_PIECE, EInspectionMode mode = EInspectionMode.STANDARD, Action<CD3DClass> parser = null)
         {
             Host.Start(plan);
             var objects = new CPWMeasure().RecoverObjects();
             foreach (var o in objects.PwObjects.OfType<PwObjectBase>())
                 o.ReadCpValues(ObjectCp.Properties);
+            parser?.Invoke(objects);
             Host.Start(Scripts + project);
-            new CPWCreate(objects).BuildObjectsWithinPw(new KeepDefaultActions(), action, EInspectionMode.STANDARD, target);
+            new CPWCreate(objects).BuildObjectsWithinPw(new KeepDefaultActions(), action, mode, target);
             return objects;
         }
 
@@ -122,6 +125,22 @@ namespace SYBETRO.PW.Tests
         }
 
         [Fact]
+        public void AskThatFindsNoChangesTurnsTheHostsRefreshOnAgain()
+        {
+            // The "No changes needed." box is closed as soon as it shows.
+            using (var closer = new Timer { Interval = 200 })
+            {
+                closer.Tick += (s, e) => Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList().ForEach(f => f.Close());
+                closer.Start();
+                var cp1 = "TREEVIEW COMPARISON_POINT NAME ALL ( { \"cp1\" } )\n" + Cp("cp1", "1, 2, 3");
+                Import(cp1, cp1, PwObjAction.Ask);
+            }
+
+            var refresh = Host.Sent.Where(l => l.Contains(" REFRESH ")).ToList();
+            Assert.Equal(new[] { "WINDOW REFRESH ( \"On\", \"On\", \"On\" )", "TREEVIEW REFRESH ( \"On\" )" }, refresh.Skip(refresh.Count - 2));
+        }
+
+        [Fact]
         public void AnObjectOfAnotherTypeWithTheSameNameIsCopied()
         {
             Import(CircleC1, "TREEVIEW COMPARISON_POINT NAME ALL ( { \"c1\" } )\n" + Cp("c1", "10, 20, 30"), PwObjAction.Ask);
@@ -145,6 +164,25 @@ namespace SYBETRO.PW.Tests
         {
             Import(plan, "", PwObjAction.Create);
             Assert.Contains(creation, Host.Sent);
+        }
+
+        [Fact]
+        public void BkSequenceGetsACopyOfItsCutPointAsSecondPoint()
+        {
+            var objects = Import("EDIT OBJECT CUSTOM_PROPERTIES NAME ALL ( { \"SYBETRO.OPR\" } )\n"
+                                 + "TREEVIEW COMPARISON_POINT NAME ALL ( { \"bk_pre\", \"bk_cut\", \"bk_form\" } )\n"
+                                 + Cp("bk_pre", "1, 2, 3") + Cp("bk_cut", "4, 5, 6", "0, 1, 0") + Cp("bk_form", "7, 8, 9")
+                                 + "TREEVIEW OBJECT PROPERTIES CUSTOM ( \"SYBETRO.OPR\", \"BK;bk_cut;bk_form;bk_pre\", \"bk_pre\" )\n",
+                "", PwObjAction.Create, mode: EInspectionMode.PW, parser: storage =>
+                {
+                    var pre = (PwObjectBase)storage.GetObject("bk_pre");
+                    pre.OprType = "BK";
+                    pre.OprObjects.AddRange(new[] { ("VWG_CUT_PT", "bk_cut"), ("VWG_FORM_PT1", "bk_form"), ("VWG_PRE_PROBING_PT1", "bk_pre") }
+                        .Select(t => new PwObjectBase.Opr { Type = t.Item1, ObjName = t.Item2 }));
+                });
+
+            Assert.Equal("BK;bk_pre;bk_cut_01;bk_form;bk_cut", objects.GetObject("bk_pre").GetCPVal(ObjectCustomProperties.OprString));
+            Assert.Contains("MEASURE COMPARISON_POINT SURFACE CREATE NUMERICALLY ( 4, 5, 6, \"bk_cut_01\", 0, 1, 0 )", Host.Sent);
         }
 
         [Fact]

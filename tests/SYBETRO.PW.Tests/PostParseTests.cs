@@ -23,7 +23,6 @@ namespace SYBETRO.PW.Tests
                        + "TREEVIEW OBJECT PROPERTIES DIMENSION NOMINAL ( \"Surface Point Y\", 120, \"cL2\" )\n"
                        + "TREEVIEW OBJECT PROPERTIES CUSTOM ( \"SYBETRO.OPR\", \"BA;cL2\", \"cL1\" )\n");
             var objects = new CPWMeasure().RecoverObjects();
-            objects.ObjectsFactory = new PwObjectsFactory { CreationOptions = new ObjectCreationOptions { Storage = objects } };
 
             objects.PostParse(EInspectionMode.PMP);
 
