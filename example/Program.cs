@@ -79,8 +79,9 @@ namespace PwExample
                     PolyWorksStandIn.Clear();
                     PolyWorksStandIn.LoadState(stateFile);
                     CPolyWorksBase.CreateLayers = a.Length > 4 && bool.Parse(a[4]);
+                    CPolyWorksBase.InspectionMode = Enum<EInspectionMode>(a[2]);
                     new CPWCreate(plan).BuildObjectsWithinPw(new KeepDefaultActions(), Enum<PwObjAction>(a[1]),
-                        Enum<EInspectionMode>(a[2]), Enum<ECreationTarget>(a[3]));
+                        CPolyWorksBase.InspectionMode, Enum<ECreationTarget>(a[3]));
                     return "imported " + string.Join(", ", plan.PwObjects.Select(o => o.Name));
                 case "extensions":
                     return $"nominal: {CPolyWorksBase.nomExtPW}, measured: {CPolyWorksBase.measExtPW}";
@@ -102,6 +103,8 @@ namespace PwExample
                 case "compare":
                 {
                     var objects = Read();
+                    // The first object carries its custom properties, as a plan object does.
+                    ((PwObjectBase)objects.GetObject(a[0])).ReadCpValues(ObjectCp.Properties);
                     var result = CPolyWorksBase.ComparePwObject(objects.GetObject(a[0]), objects.GetObject(a[1]));
                     return result.AreEqual ? "equal" : "differences: " + string.Join(", ", result.Differences.Select(d => d.ToString()));
                 }
@@ -132,6 +135,24 @@ namespace PwExample
                     new CsvTolerances().RefreshTolerancesFromObjects(objects);
                     return string.Join(", ", objects.PwObjects.Select(o => o.Name + ": " + o.GetCPVal(ObjectCustomProperties.ToleranceName)));
                 }
+                case "set-tolerances":
+                {
+                    // FILE_NAME DEF...: the tolerance-file loader's part. NAME=TYPE:LOWER:UPPER is a
+                    // tolerance, NAME=T1+T2+... a group; FILE_NAME "-" is none.
+                    var tolerances = new CsvTolerances();
+                    foreach (var def in a.Skip(1).Select(d => d.Split('=')))
+                    {
+                        var t = def[1].Split(':');
+                        if (t.Length == 3)
+                            tolerances.AddTolerance(def[0], (int)Enum<PWCSV.EquationOp>(t[0]), double.Parse(t[1]), double.Parse(t[2]));
+                        else
+                            tolerances.AddToleranceGroup(def[0], def[1].Split('+'));
+                    }
+                    var objects = Read();
+                    tolerances.SetTolerances(a[0] == "-" ? null : a[0], objects);
+                    return string.Join(Environment.NewLine, objects.PwObjects.Select(o => o.Name + ":"
+                        + string.Concat(o.GetDimensions().Select(d => $" {d.Name[0]}={d.Tolerance.Lower}/{d.Tolerance.Upper}"))));
+                }
                 case "mirror":
                 {
                     var mirrored = CD3DClass.CreateMirrorObject(Read().GetObject(a[0]));
@@ -158,6 +179,9 @@ namespace PwExample
                     new RenameOrder(a[0], a[1]).Do();
                     Command.TreeviewObjectPropertiesNameGet(out var renamed).Execute();
                     return "renamed " + a[0] + " -> " + renamed.Value;
+                case "main-window":
+                    CPolyWorksBase.ResolvePolyWorksMainWindow();
+                    return CPolyWorksBase.MainWindow == null ? "no main window resolved" : "main window " + CPolyWorksBase.MainWindow.Handle;
                 default:
                     return "unknown job: " + job;
             }

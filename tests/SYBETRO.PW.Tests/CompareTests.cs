@@ -20,16 +20,12 @@ namespace SYBETRO.PW.Tests
         private const string Names = "TREEVIEW FEATURE NAME ALL ( { \"c1\", \"c2\" } )\n"
             + "EDIT OBJECT CUSTOM_PROPERTIES NAME ALL ( { \"SYBETRO.SET\", \"HISTORY_DATE_TIME\" } )\n";
 
-        /// <summary>Reads the host's objects and compares c1 with c2 as the compare job does; their names always differ.</summary>
-        private static string Compare(string state, bool withCustomProperties = false)
+        /// <summary>Reads the host's objects and compares c1, with its custom properties, with c2 as the compare job does; their names always differ.</summary>
+        private static string Compare(string state)
         {
             Host.Start(Names + state);
             var objects = new CPWMeasure().RecoverObjects();
-            if (withCustomProperties) // the custom properties c1 holds are compared
-            {
-                objects.GetObject("c1").GetCPVal(ObjectCustomProperties.Set);
-                objects.GetObject("c1").GetCPVal(ObjectCustomProperties.HistoryDateTime);
-            }
+            ((PwObjectBase)objects.GetObject("c1")).ReadCpValues(ObjectCp.Properties);
             var result = CPolyWorksBase.ComparePwObject(objects.GetObject("c1"), objects.GetObject("c2"));
             return string.Join(", ", result.Differences.Select(d => d.FullName).Where(n => n != "Name"));
         }
@@ -50,7 +46,7 @@ namespace SYBETRO.PW.Tests
         [InlineData("Right", "CustomProperties.SYBETRO.SET")]
         public void TheCustomPropertiesOfTheFirstObjectAreCompared(string set, string expected)
         {
-            Assert.Equal(expected, Compare(Circle("c1", 10, 1, 1, "Left") + Circle("c2", 10, 1, 1, set), true));
+            Assert.Equal(expected, Compare(Circle("c1", 10, 1, 1, "Left") + Circle("c2", 10, 1, 1, set)));
         }
 
         [Theory]

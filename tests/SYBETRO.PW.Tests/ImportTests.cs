@@ -24,6 +24,7 @@ namespace SYBETRO.PW.Tests
                 o.ReadCpValues(ObjectCp.Properties);
             parser?.Invoke(objects);
             Host.Start(Scripts + project);
+            CPolyWorksBase.InspectionMode = mode;
             new CPWCreate(objects).BuildObjectsWithinPw(new KeepDefaultActions(), action, mode, target);
             return objects;
         }
@@ -183,6 +184,15 @@ namespace SYBETRO.PW.Tests
 
             Assert.Equal("BK;bk_pre;bk_cut_01;bk_form;bk_cut", objects.GetObject("bk_pre").GetCPVal(ObjectCustomProperties.OprString));
             Assert.Contains("MEASURE COMPARISON_POINT SURFACE CREATE NUMERICALLY ( 4, 5, 6, \"bk_cut_01\", 0, 1, 0 )", Host.Sent);
+        }
+
+        [Theory]
+        [InlineData(EInspectionMode.PMP, true)]
+        [InlineData(EInspectionMode.STANDARD, false)]
+        public void InPmpModeAComparisonPointNamedBkExtractsTheHighestPoint(EInspectionMode mode, bool extracted)
+        {
+            Import("TREEVIEW COMPARISON_POINT NAME ALL ( { \"cpBK\" } )\n" + Cp("cpBK", "1, 2, 3"), "", PwObjAction.Create, mode: mode);
+            Assert.Equal(extracted, Host.Sent.Contains("TREEVIEW COMPARISON_POINT SURFACE PROPERTIES EXTRACT MEASURED EXTRACTION_TYPE ( \"Highest Point\", \"cpBK\" )"));
         }
 
         [Fact]
