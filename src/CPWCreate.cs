@@ -624,11 +624,12 @@ namespace SYBETRO.PW
                 if (!string.IsNullOrEmpty(oprType) && oprObjects.Any())
                 {
                     // The array size equals the number of OPR entries. The BA branch writes four
-                    // slots and the BH branch three to five, so a shorter list makes these writes
-                    // throw.
+                    // slots and the BH branch three to five; a shorter list is padded to the slots
+                    // written, and a point left missing stays null.
                     string[] sortedOprs = new string[oprObjects.Count];
                     if (oprType.Equals("BA", StringComparison.InvariantCultureIgnoreCase))
                     {
+                        Array.Resize(ref sortedOprs, Math.Max(sortedOprs.Length, 4));
                         sortedOprs[0] = oprObjects.FirstOrDefault(e => e.Type.Equals("VWG_PRE_PROBING_PT1", StringComparison.InvariantCultureIgnoreCase))?.ObjName;
                         sortedOprs[1] = oprObjects.FirstOrDefault(e => e.Type.Equals("VWG_PRE_PROBING_PT2", StringComparison.InvariantCultureIgnoreCase))?.ObjName;
                         sortedOprs[2] = oprObjects.FirstOrDefault(e => e.Type.Equals("VWG_FORM_PT1", StringComparison.InvariantCultureIgnoreCase))?.ObjName;
@@ -636,6 +637,7 @@ namespace SYBETRO.PW
                     }
                     else if (oprType.Equals("BH", StringComparison.InvariantCultureIgnoreCase))
                     {
+                        Array.Resize(ref sortedOprs, Math.Max(sortedOprs.Length, 3));
                         sortedOprs[0] = oprObjects.FirstOrDefault(e => e.Type.Equals("VWG_PRE_PROBING_PT1", StringComparison.InvariantCultureIgnoreCase))?.ObjName;
                         sortedOprs[1] = oprObjects.FirstOrDefault(e => e.Type.Equals("VWG_MID_PT", StringComparison.InvariantCultureIgnoreCase))?.ObjName;
                         sortedOprs[2] = oprObjects.FirstOrDefault(e => e.Type.Equals("VWG_FORM_PT1", StringComparison.InvariantCultureIgnoreCase))?.ObjName;
@@ -703,8 +705,16 @@ namespace SYBETRO.PW
                         else
                         {
                             // This assumes the first entry was found. If it was not, prevOpr stays
-                            // null and the following names are also treated as first entries.
+                            // null and the following names are also treated as first entries. A
+                            // point that is not found is logged and left out of the chain.
                             IPwObject currObject = _d3ddata.GetObject(sob);
+                            if (currObject == null)
+                            {
+                                Log.Error(
+                                    $"Could not find object \"{sob}\" used as OPR in sequence: {string.Join(", ", sortedOprs)}.");
+                                continue;
+                            }
+
                             _d3ddata.PwObjects.Remove(currObject);
                             _d3ddata.PwObjects.Insert(_d3ddata.PwObjects.IndexOf(prevOpr) + 1, currObject);
                             currObject.SetCPVal(ObjectCustomProperties.RelativeObject, prevOpr.Name);

@@ -60,9 +60,8 @@ namespace SYBETRO.PW.PWObjects
         protected override MsclEngine.Command CreatePrimitiveInternal(PrimitiveState primitiveState)
         {
             MsclEngine.Command command = new MsclEngine.Command();
-            // With sub-objects the line is built from the centers of the first two; fewer than two
-            // sub-objects throws an index error.
-            if (SubObjects.Any())
+            // With two or more sub-objects the line is built from the centers of the first two.
+            if (SubObjects.Count > 1)
             {
                 command.Append(MsclEngine.Command.TreeviewObjectSelectNone());
                 command.Append(MsclEngine.Command.TreeviewObjectSelect(new List<string> { SubObjects[0].Name, SubObjects[1].Name }));
@@ -70,7 +69,7 @@ namespace SYBETRO.PW.PWObjects
                 return command;
             }
 
-            // Without sub-objects the line is built from origin, orientation and length for the
+            // With fewer sub-objects the line is built from origin, orientation and length for the
             // requested state.
             command.Append(MsclEngine.Command.FeaturePrimitiveLineCreateFrom_Origin_And_Orientation(
                 Origin.GetPrimitive(primitiveState).x,

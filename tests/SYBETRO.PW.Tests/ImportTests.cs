@@ -186,6 +186,36 @@ namespace SYBETRO.PW.Tests
             Assert.Contains("MEASURE COMPARISON_POINT SURFACE CREATE NUMERICALLY ( 4, 5, 6, \"bk_cut_01\", 0, 1, 0 )", Host.Sent);
         }
 
+        [Fact]
+        public void BaSequenceMissingAPointIsChainedWithoutItAndBuilt()
+        {
+            var objects = Import("EDIT OBJECT CUSTOM_PROPERTIES NAME ALL ( { \"SYBETRO.OPR\" } )\n"
+                                 + "TREEVIEW COMPARISON_POINT NAME ALL ( { \"ba_pre\", \"ba_f1\", \"ba_f2\" } )\n"
+                                 + Cp("ba_pre", "1, 2, 3") + Cp("ba_f1", "4, 5, 6") + Cp("ba_f2", "7, 8, 9")
+                                 + "TREEVIEW OBJECT PROPERTIES CUSTOM ( \"SYBETRO.OPR\", \"BA;ba_pre;ba_f1;ba_f2\", \"ba_pre\" )\n",
+                "", PwObjAction.Create, mode: EInspectionMode.PW, parser: storage =>
+                {
+                    var pre = (PwObjectBase)storage.GetObject("ba_pre");
+                    pre.OprType = "BA";
+                    pre.OprObjects.AddRange(new[] { ("VWG_FORM_PT2", "ba_f2"), ("VWG_FORM_PT1", "ba_f1"), ("VWG_PRE_PROBING_PT1", "ba_pre") }
+                        .Select(t => new PwObjectBase.Opr { Type = t.Item1, ObjName = t.Item2 }));
+                });
+
+            Assert.Equal("BA;ba_pre;;ba_f1;ba_f2", objects.GetObject("ba_pre").GetCPVal(ObjectCustomProperties.OprString));
+            Assert.Equal("ba_pre, ba_f1", objects.GetObject("ba_f1").GetCPVal(ObjectCustomProperties.RelativeObject) + ", "
+                                          + objects.GetObject("ba_f2").GetCPVal(ObjectCustomProperties.RelativeObject));
+            Assert.Contains("MEASURE COMPARISON_POINT SURFACE CREATE NUMERICALLY ( 7, 8, 9, \"ba_f2\", 0, 0, 1 )", Host.Sent);
+        }
+
+        [Fact]
+        public void ALineWithOneSourceObjectIsCreatedFromItsOrigin()
+        {
+            Import("TREEVIEW FEATURE NAME ALL ( { \"l1\" } )\n" + Feature("Line", "l1", "I=0;J=0;K=1;Length=5")
+                   + "TREEVIEW FEATURE PROPERTIES DEPENDENCY SOURCE_OBJECTS ( { \"cp1\" }, \"l1\" )\n"
+                   + "TREEVIEW COMPARISON_POINT NAME ALL ( { \"cp1\" } )\n" + Cp("cp1", "1, 2, 3"), "", PwObjAction.Create);
+            Assert.Contains(Host.Sent, l => l.StartsWith("FEATURE PRIMITIVE LINE CREATE FROM_ORIGIN_AND_ORIENTATION") && l.EndsWith("\"l1\" )"));
+        }
+
         [Theory]
         [InlineData(EInspectionMode.PMP, true)]
         [InlineData(EInspectionMode.STANDARD, false)]
