@@ -661,7 +661,7 @@ namespace SYBETRO.PW.PWObjects
                                             var newObj = new SObject
                                             {
                                                 index =
-                                                PwObjects.FindAll(f => f.GetPwType() == EObject.TYPE.COMPARISON_POINT).FindIndex(p => p.Name == pwNewObj.Name),
+                                                PwObjects.FindIndex(p => p.Name == pwNewObj.Name),
                                                 pw_obj = pwNewObj
                                             };
                                             pw_obj_list.Add(newObj);
@@ -688,12 +688,11 @@ namespace SYBETRO.PW.PWObjects
                     }
                 }
 
-                // Inserting in ascending index order shifts later positions, so each insert after
-                // the first lands one slot further along per earlier insert; an index of -1 makes
-                // Insert throw.
+                // Inserting in descending index order keeps the positions of the points still to
+                // insert; each new point lands before its renamed surface point.
                 pw_obj_list.Sort(
                     (v1,
-                        v2) => v1.index.CompareTo(v2.index));
+                        v2) => v2.index.CompareTo(v1.index));
 
                 foreach (var pwObjOPR in pw_obj_list)
                     PwObjects.Insert(pwObjOPR.index, pwObjOPR.pw_obj);

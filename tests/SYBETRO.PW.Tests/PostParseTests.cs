@@ -49,6 +49,21 @@ namespace SYBETRO.PW.Tests
         }
 
         [Fact]
+        public void PmpOprPointsAreInsertedBeforeTheirOwnSurfacePointsAfterOtherObjects()
+        {
+            Host.Start();
+            var storage = Objects.Storage();
+            storage.AddObject(storage.ObjectsFactory.CreateCircle("f1"));
+            storage.Cp("cA", 250, "BA;cB;cC");
+            storage.Cp("cB", -250);
+            storage.Cp("cC", 100);
+
+            storage.PostParse(EInspectionMode.PMP);
+
+            Assert.Equal("f1, cA, cB, cB_SRF, cC, cC_SRF", Names(storage));
+        }
+
+        [Fact]
         public void PostParseAddsTheMidPointOfAnRpsPointsBoundComparisonPoint()
         {
             Host.Start();
