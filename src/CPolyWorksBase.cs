@@ -540,13 +540,14 @@ namespace SYBETRO.PW
             script.AppendLine("SELECT DATA_POINTS FROM_REFERENCE_SURFACES OPTIONS USE_DEVIATION_SIGN ( $OFF )");
             script.AppendLine("SELECT DATA_POINTS FROM_REFERENCE_SURFACES");
 
-            // Both IFs test Offset <= 0. A negative Offset unmarks out to ABS(Offset)+RangeWidth
-            // from the boundary. Example: Offset -2 with RangeWidth 1 gives 3. The outer block
-            // then unmarks again out to ABS(Offset).
-            script.AppendLine("IF $Offset <= 0");
+            // As with Resize in SelectSurface, a nonzero Offset unmarks points near the
+            // boundaries. A negative Offset first unmarks out to ABS(Offset)+RangeWidth from the
+            // boundary. Example: Offset -2 with RangeWidth 1 gives 3. Both signs then unmark out to
+            // ABS(Offset).
+            script.AppendLine("IF $Offset != 0");
             script.AppendLine("SELECT ELEMENTS MODE UNMARK");
 
-            script.AppendLine("IF $Offset <= 0");
+            script.AppendLine("IF $Offset < 0");
             script.AppendLine("SELECT DATA_POINTS FROM_REFERENCE_BOUNDARIES OPTIONS DATA_OBJECTS ( $USE_OBJ[2] )");
             script.AppendLine("SELECT DATA_POINTS FROM_REFERENCE_BOUNDARIES OPTIONS DATA_OBJECTS SPECIFIC ( $Data )");
             script.AppendLine("SELECT DATA_POINTS FROM_REFERENCE_BOUNDARIES OPTIONS REFERENCE_OBJECTS ( $USE_OBJ[2] )");

@@ -52,6 +52,16 @@ namespace SYBETRO.PW.Tests
             Assert.Contains("IF $MSK_SIGN == \"Keep Negative\"", Host.Sent);
         }
 
+        // As Resize in SelectSurface: a nonzero Offset unmarks near the boundaries, a negative one first out to ABS(Offset)+RangeWidth.
+        [Fact]
+        public void RangeUnmarksNearTheBoundariesForANonzeroOffset()
+        {
+            Host.Start();
+            Select("range", new[] { "o1" });
+            var sent = Host.Sent.ToList();
+            Assert.Equal(sent.IndexOf("IF $Offset != 0") + 2, sent.IndexOf("IF $Offset < 0"));
+        }
+
         // Numbers are written with a decimal point, whatever the current culture.
         [Theory]
         [InlineData("de-DE")]
