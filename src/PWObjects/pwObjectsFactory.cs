@@ -9,9 +9,8 @@ namespace SYBETRO.PW.PWObjects
         public ObjectCreationOptions CreationOptions { get; set; }
 
         /// <summary>
-        /// The options argument is never read here; initialization always uses
-        /// CreationOptions.Storage, so CreationOptions must be set before any Create call or this
-        /// throws on null.
+        /// Initialization uses the storage of the given options, or else CreationOptions.Storage, so
+        /// one of them must be set or this throws on null.
         /// </summary>
         public TConcrete Create<TConcrete>(string name, ObjectCreationOptions options = null) where TConcrete : PwObjectBase, new()
         {
@@ -19,14 +18,13 @@ namespace SYBETRO.PW.PWObjects
             // name.
             var ret = new TConcrete()
                 {Name = name};
-            ret.TryToInitObject(CreationOptions.Storage);
+            ret.TryToInitObject((options ?? CreationOptions).Storage);
 
             return ret;
         }
 
         /// <summary>
-        /// Each typed factory method below only fixes the concrete type; passing options has no
-        /// effect on the created object.
+        /// Each typed factory method below only fixes the concrete type and hands the options on.
         /// </summary>
         public ICircle CreateCircle(string name, ObjectCreationOptions options = null)
             => Create<PwCircle>(name, options);

@@ -51,6 +51,14 @@ TREEVIEW CUSTOM_MEASUREMENT QUALITATIVE NAME ALL ( { ""cn"", ""cq"" } )
             Assert.Equal(expected.ToDictionary(e => e.Item1, e => e.Item2), Read());
         }
 
+        // The plan parser may hand the factory the options to create an object with.
+        [Fact]
+        public void TheFactoryInitializesAnObjectWithTheStorageOfTheOptionsGiven()
+        {
+            var storage = new CD3DClass();
+            Assert.Same(storage, new PwObjectsFactory().CreateCircle("c1", new ObjectCreationOptions { Storage = storage }).StorageBox);
+        }
+
         // Features are always read (FEATURES is 0), and so are custom measurements.
         [Theory]
         [InlineData(ERecoverObjects.COMPARISON_POINTS, "cs,cb,ch")]
