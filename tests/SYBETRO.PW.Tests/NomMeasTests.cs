@@ -13,7 +13,7 @@ namespace SYBETRO.PW.Tests
                 + "TREEVIEW FEATURE PROPERTIES TYPE ( \"Circle\", \"c1\" )\n"
                 + "TREEVIEW NAME EXIST ( \"c1_nom\", 1 )\n"
                 + "TREEVIEW OBJECT PROPERTIES DIMENSION MEASURED ( \"3D Distance\", 0.005, \"c1\" )\n"
-                + string.Concat(new[] { ("Diameter", "10", "10.05"), ("X", "1", "1"), ("Y", "2", "2"), ("Z", "3", "3.2"),
+                + string.Concat(new[] { ("Diameter", "10", "10.05"), ("X", "1", "1.000012"), ("Y", "2", "2"), ("Z", "3", "3.2"),
                     ("I", "0", "0"), ("J", "0", "0.02"), ("K", "1", "1") }.Select(d =>
                     $"TREEVIEW OBJECT PROPERTIES DIMENSION NOMINAL ( \"{d.Item1}\", {d.Item2}, \"c1\" )\n"
                     + $"TREEVIEW OBJECT PROPERTIES DIMENSION MEASURED ( \"{d.Item1}\", {d.Item3}, \"c1\" )\n")));
@@ -26,6 +26,8 @@ namespace SYBETRO.PW.Tests
             Assert.Equal("Diameter, Normal.J, Position.Z", Differences(0.01));
             Assert.Equal("Diameter, Normal.J, Distance3D, Position.Z", Differences(0.001));
             Assert.Equal("Position.Z", Differences(0.1));
+            Assert.Contains("Position.X", Differences(0.00001));
+            Assert.DoesNotContain("Position.X", Differences(0.000015));
         }
     }
 }

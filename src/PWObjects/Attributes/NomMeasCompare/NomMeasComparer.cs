@@ -22,10 +22,9 @@ namespace SYBETRO.PW.PWObjects.Attributes.NomMeasCompare
 
         public static SYBETRO.Tools.ObjectCompare.ObjectComparerResult CompareNomToMeas<T>(this T self, double deviation) where T : IPwObject
         {
-            // The comparer list is built once and reused; it is rebuilt only when the requested
-            // deviation differs from the cached one by more than 0.00001, so 0.1 and 0.100001
-            // share one list.
-            if (_comparers == null || Math.Abs(_deviation - deviation) > 0.00001)
+            // The comparer list is built once and reused; it is rebuilt whenever the requested
+            // deviation differs from the cached one.
+            if (_comparers == null || _deviation != deviation)
             {
                 _deviation = deviation;
                 _comparers = new List<INomMeasComparer>
@@ -66,7 +65,7 @@ namespace SYBETRO.PW.PWObjects.Attributes.NomMeasCompare
                         continue;
                     }
 
-                    object propValue = type.GetProperty(pi.Name)?.GetValue(self, null);
+                    object propValue = pi.GetValue(self, null);
                     var testMatch = comparers.FirstOrDefault(c => c.IsMatch(pi));
 
                     if (testMatch != null)
