@@ -91,11 +91,11 @@ namespace SYBETRO.PW
 
                 command.Append(Command.MacroCommandEcho("On"));
 
-                // Wall-clock time of day is used, so a pass that runs past midnight logs a
-                // negative duration.
-                var time = DateTime.Now.TimeOfDay;
+                // The full date and time is used, so a pass that runs past midnight logs its real
+                // duration.
+                var time = DateTime.Now;
                 command.Execute(CommandBase.ExecutionOptions.Quiet);
-                Log.Info($"CPWInspect duration: {DateTime.Now.TimeOfDay - time}", nameof(InspectPwObjects));
+                Log.Info($"CPWInspect duration: {DateTime.Now - time}", nameof(InspectPwObjects));
             }
             catch (Exception ex)
             {

@@ -108,8 +108,9 @@ namespace SYBETRO.PW
             }
             // IsInstalled is fixed when each macro is constructed, so files added to the directory
             // later are not picked up until Init runs again.
-            var notInstalledMeasMethods = _vwMeasureMethods.Where(m => !m.Value.IsInstalled).Select(m => m.Value).ToList();
-            Log.Debug("Measure methods are not properly installed: " + String.Join(", ", notInstalledMeasMethods), "Init");
+            var notInstalledMeasMethods = _vwMeasureMethods.Where(m => !m.Value.IsInstalled).Select(m => m.Value.FileName).Distinct().ToList();
+            if (notInstalledMeasMethods.Any())
+                Log.Debug("Measure methods are not properly installed: " + String.Join(", ", notInstalledMeasMethods), "Init");
         }
 
         /// <summary>

@@ -62,10 +62,15 @@ namespace SYBETRO.PW.CustomProperties
         public MsclEngine.MString MsclValue
         {
             get => _msclValue;
-            // Each assignment subscribes OnRefresh to the new value; an earlier MString keeps its
-            // handler.
+            // Each assignment moves the OnRefresh subscription from the earlier MString to the new
+            // value.
             set
             {
+                if (_msclValue != null)
+                {
+                    _msclValue.EventValueChanged -= OnRefresh;
+                }
+
                 _msclValue = value;
                 if (_msclValue != null)
                 {
