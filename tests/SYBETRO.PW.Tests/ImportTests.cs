@@ -54,6 +54,14 @@ namespace SYBETRO.PW.Tests
         private static string Set(string name, string set)
             => $"TREEVIEW OBJECT PROPERTIES CUSTOM ( \"SYBETRO.SET\", \"{set}\", \"{name}\" )\n";
 
+        /// <summary>The plan parser's part for an OPR sequence: the owner's OPR type and its points by OPR type.</summary>
+        private static Action<CD3DClass> Opr(string owner, string type, params (string Type, string Name)[] points) => storage =>
+        {
+            var o = (PwObjectBase)storage.GetObject(owner);
+            o.OprType = type;
+            o.OprObjects.AddRange(points.Select(p => new PwObjectBase.Opr { Type = p.Type, ObjName = p.Name }));
+        };
+
         private const string C1 = "X=10;Y=20;Z=30;I=0;J=0;K=1;Diameter=8";
 
         /// <summary>A plan with the circle c1 in the set "Holes".</summary>
@@ -174,13 +182,8 @@ namespace SYBETRO.PW.Tests
                                  + "TREEVIEW COMPARISON_POINT NAME ALL ( { \"bk_pre\", \"bk_cut\", \"bk_form\" } )\n"
                                  + Cp("bk_pre", "1, 2, 3") + Cp("bk_cut", "4, 5, 6", "0, 1, 0") + Cp("bk_form", "7, 8, 9")
                                  + "TREEVIEW OBJECT PROPERTIES CUSTOM ( \"SYBETRO.OPR\", \"BK;bk_cut;bk_form;bk_pre\", \"bk_pre\" )\n",
-                "", PwObjAction.Create, mode: EInspectionMode.PW, parser: storage =>
-                {
-                    var pre = (PwObjectBase)storage.GetObject("bk_pre");
-                    pre.OprType = "BK";
-                    pre.OprObjects.AddRange(new[] { ("VWG_CUT_PT", "bk_cut"), ("VWG_FORM_PT1", "bk_form"), ("VWG_PRE_PROBING_PT1", "bk_pre") }
-                        .Select(t => new PwObjectBase.Opr { Type = t.Item1, ObjName = t.Item2 }));
-                });
+                "", PwObjAction.Create, mode: EInspectionMode.PW,
+                parser: Opr("bk_pre", "BK", ("VWG_CUT_PT", "bk_cut"), ("VWG_FORM_PT1", "bk_form"), ("VWG_PRE_PROBING_PT1", "bk_pre")));
 
             Assert.Equal("BK;bk_pre;bk_cut_01;bk_form;bk_cut", objects.GetObject("bk_pre").GetCPVal(ObjectCustomProperties.OprString));
             Assert.Contains("MEASURE COMPARISON_POINT SURFACE CREATE NUMERICALLY ( 4, 5, 6, \"bk_cut_01\", 0, 1, 0 )", Host.Sent);
@@ -193,13 +196,8 @@ namespace SYBETRO.PW.Tests
                                  + "TREEVIEW COMPARISON_POINT NAME ALL ( { \"ba_pre\", \"ba_f1\", \"ba_f2\" } )\n"
                                  + Cp("ba_pre", "1, 2, 3") + Cp("ba_f1", "4, 5, 6") + Cp("ba_f2", "7, 8, 9")
                                  + "TREEVIEW OBJECT PROPERTIES CUSTOM ( \"SYBETRO.OPR\", \"BA;ba_pre;ba_f1;ba_f2\", \"ba_pre\" )\n",
-                "", PwObjAction.Create, mode: EInspectionMode.PW, parser: storage =>
-                {
-                    var pre = (PwObjectBase)storage.GetObject("ba_pre");
-                    pre.OprType = "BA";
-                    pre.OprObjects.AddRange(new[] { ("VWG_FORM_PT2", "ba_f2"), ("VWG_FORM_PT1", "ba_f1"), ("VWG_PRE_PROBING_PT1", "ba_pre") }
-                        .Select(t => new PwObjectBase.Opr { Type = t.Item1, ObjName = t.Item2 }));
-                });
+                "", PwObjAction.Create, mode: EInspectionMode.PW,
+                parser: Opr("ba_pre", "BA", ("VWG_FORM_PT2", "ba_f2"), ("VWG_FORM_PT1", "ba_f1"), ("VWG_PRE_PROBING_PT1", "ba_pre")));
 
             Assert.Equal("BA;ba_pre;;ba_f1;ba_f2", objects.GetObject("ba_pre").GetCPVal(ObjectCustomProperties.OprString));
             Assert.Equal("ba_pre, ba_f1", objects.GetObject("ba_f1").GetCPVal(ObjectCustomProperties.RelativeObject) + ", "
