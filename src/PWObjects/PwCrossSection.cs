@@ -19,7 +19,6 @@ namespace SYBETRO.PW.PWObjects
     public class PwCrossSection : PwObjectBase, ICrossSection, ICustomObjectCompare
     {
         private static readonly Logger Log = LogManager.GetCurrentClassLogger();
-        // Checked
         public PwCrossSection()
             : base()
         {
@@ -77,25 +76,19 @@ namespace SYBETRO.PW.PWObjects
         public override bool HasNominal { get; protected set; }
         public override bool HasMeasured { get; protected set; }
 
-        // Checked
         public override Positioning GetNominalYPositioning()
         {
             return GetPositioning(Centroid.Nominal.y);
         }
 
-        // Checked
         public IAttribute<Vec3D> Centroid { get; private set; }
 
-        // Checked
         public IAttribute<Vec3D> Normal { get; }
 
-        // Checked
         public IAttribute<Vec3D> HeightDir { get; }
         public IAttribute<Vec3D> WidthDir { get; }
 
-        // Checked
         public IAttribute<double> Width { get; }
-        // Checked
         public IAttribute<double> Height { get; }
 
         #region Compare
@@ -109,7 +102,6 @@ namespace SYBETRO.PW.PWObjects
         }
         #endregion
 
-        // Checked
         protected override bool PreReadFromPw(IStorage storage = null)
         {
             if (!base.PreReadFromPw(storage))
@@ -132,7 +124,6 @@ namespace SYBETRO.PW.PWObjects
             return true;
         }
 
-        // Checked
         protected override void PostReadFromPw()
         {
             base.PostReadFromPw();
@@ -144,10 +135,8 @@ namespace SYBETRO.PW.PWObjects
             WidthDir.Measured = WidthDir.Nominal;
         }
 
-        // Checked
         protected override Command CreateInPwInternal()
         {
-            // Checked
             Command cmd = new Command();
 
             //
@@ -163,10 +152,8 @@ namespace SYBETRO.PW.PWObjects
             return cmd;
         }
 
-        // Checked
         private Command CreateCrossSection(string name)
         {
-            // Checked
             Command cmd = new Command();
             // The zone is sent only when height, width and height direction are all set. Otherwise
             // the zone arguments go as null and the application picks the zone, which a later read
@@ -189,7 +176,6 @@ namespace SYBETRO.PW.PWObjects
             return cmd;
         }
 
-        // Checked
         protected override Command UpdateInPwInternal()
         {
             Command cmd = new Command();

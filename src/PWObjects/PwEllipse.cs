@@ -6,7 +6,6 @@ using MsclEngine;
 
 namespace SYBETRO.PW.PWObjects
 {
-    // Checked
     [Serializable]
     public class PwEllipse : PwDistance3dFeature, IEllipse
     {
@@ -30,12 +29,10 @@ namespace SYBETRO.PW.PWObjects
         {
         }
 
-        // Checked
         public override EObject.TYPE GetPwType()
         {
             return EObject.TYPE.ELLIPSE;
         }
-        // Checked
         protected override void Init() // Needed by DeSerialization
         {
             base.Init();
@@ -56,22 +53,18 @@ namespace SYBETRO.PW.PWObjects
             IsInner = true;
         }
 
-        // Checked
         private void OnNormalChanged(DimensionChangedEventArgs<Vec3D> e)
         {
         }
 
-        // Checked
         private void OnMajorDiameterValueChange(DimensionChangedEventArgs<double> e)
         {
         }
 
-        // Checked
         private void OnMinorDiameterValueChanged(DimensionChangedEventArgs<double> e)
         {
         }
 
-        // Checked
         protected override void PostReadFromPw()
         {
             base.PostReadFromPw();
@@ -100,20 +93,17 @@ namespace SYBETRO.PW.PWObjects
 
         #endregion
 
-        // Checked
         public Command GetMajorAxisOrientCommand(bool nominal, out MDbl i, out MDbl j, out MDbl k)
         {
             // The nominal flag picks which primitive is queried.
             return Command.TreeviewPrimitiveEllipsePropertiesMajor_Axis_OrientationGet(out i, out j, out k, GetPrimitiveName(nominal));
         }
 
-        // Checked
         public Command GetIsoCommand(bool nominal, out MString val)
         {
             return Command.TreeviewPrimitiveEllipsePropertiesIn_Space_OrientationGet(out val, GetPrimitiveName(nominal));
         }
 
-        // Checked
         protected override Command CreatePrimitiveInternal(PrimitiveState primitiveState)
         {
             Command cmd = new Command();
@@ -135,7 +125,6 @@ namespace SYBETRO.PW.PWObjects
         }
 
         #region Functional Methods
-        // Checked
         public bool IsInner
         {
             // IsInner is stored only as the in-space orientation string. There is no separate
@@ -146,46 +135,39 @@ namespace SYBETRO.PW.PWObjects
         #endregion
 
         #region Get 'PointFrom' Commands
-        // Checked
         public override Command GetMiddlePointCommand()
         {
             // The ellipse must be selected before the point-from command runs.
-            return TreeviewObjectSelectThisCommand().Append(Command.FeaturePrimitivePointFrom_Ellipses(MidPointName)); ;
+            return TreeviewObjectSelectThisCommand().Append(Command.FeaturePrimitivePointFrom_Ellipses(MidPointName));
         }
         #endregion
 
         #region Published Members
-        // Checked
         public IDimension<double> MajorDiameter
         {
             get { return m_MajorDiameter; }
         }
 
-        // Checked
         public IDimension<double> MinorDiameter
         {
             get { return m_MinorDiameter; }
         }
 
-        // Checked
         public IAttribute<Vec3D> Normal
         {
             get { return m_Normal; }
         }
 
-        // Checked
         public IProperty<Vec3D> Focus1
         {
             get { return m_Focus1; }
         }
 
-        // Checked
         public IProperty<Vec3D> Focus2
         {
             get { return m_Focus2; }
         }
 
-        // Checked
         public IProperty<Vec3D> MajorDirection
         {
             get { return m_MajorAxisDirection; }
