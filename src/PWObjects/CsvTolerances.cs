@@ -297,9 +297,9 @@ namespace SYBETRO.PW.PWObjects
 						var newGroup = new CsvToleranceGroup(tols);
 						if (!TolGroups.ContainsKey(newGroup))
 						{
-							// check if tolerance group already exists - then assign custom name
-							var assignCustomName = TolGroups.FirstOrDefault(tg => tg.Value.Name.Equals(tolName, StringComparison.InvariantCultureIgnoreCase)).Value != null;
-							bool useAutoName = assignCustomName || string.IsNullOrWhiteSpace(tolName);
+							// check if a tolerance group of this name already exists - then an automatic name is assigned
+							var groupNameTaken = TolGroups.FirstOrDefault(tg => tg.Value.Name.Equals(tolName, StringComparison.InvariantCultureIgnoreCase)).Value != null;
+							bool useAutoName = groupNameTaken || string.IsNullOrWhiteSpace(tolName);
 
 							// name group - AUTOTG_n if TG is new or the name already exists in dict
 							newGroup.Name = useAutoName ? $"AUTOTG_{i.ToString()}" : tolName;
@@ -307,14 +307,14 @@ namespace SYBETRO.PW.PWObjects
 							// For a single-tolerance group, checks whether an existing
 							// single-tolerance group already has a tolerance starting with this
 							// name, so the tolerance gets an automatic name instead of reusing it.
-							bool assignedCustomName = newGroup.Length == 1 && TolGroups.Any(tg => tg.Value.Length == 1 && tg.Value.Tols.Any(t => t.Name.Equals(tolName, StringComparison.InvariantCultureIgnoreCase)));
+							bool tolNameTaken = newGroup.Length == 1 && TolGroups.Any(tg => tg.Value.Length == 1 && tg.Value.Tols.Any(t => t.Name.Equals(tolName, StringComparison.InvariantCultureIgnoreCase)));
 							int tolIndex = 0;
 							foreach (var t in newGroup.Tols)
 							{
 								// Example: tolName "HOLE" with a diameter dimension gives
 								// "HOLE_DIA"; with automatic naming and i = 3 it gives
 								// "AUTOTOL_3_DIA".
-								t.Name = (useAutoName || assignedCustomName) ? $"AUTOTOL_{i.ToString()}{DimToPostfix(dims[tolIndex].Name[0])}" : tolName + DimToPostfix(dims[tolIndex].Name[0]);
+								t.Name = (useAutoName || tolNameTaken) ? $"AUTOTOL_{i.ToString()}{DimToPostfix(dims[tolIndex].Name[0])}" : tolName + DimToPostfix(dims[tolIndex].Name[0]);
 								tolIndex++;
 							}
 

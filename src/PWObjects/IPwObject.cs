@@ -18,9 +18,9 @@ namespace SYBETRO.PW.PWObjects
 		EObject.TYPE GetPwType();
 		Command CreateInPw(IStorage storage);
 		/// <summary>
-		/// When update_without_nomnal is true, the update leaves the nominal values out.
+		/// When updateNominal is false, the update leaves the nominal values out.
 		/// </summary>
-		Command UpdateInPw(IStorage storage, bool update_without_nomnal);
+		Command UpdateInPw(IStorage storage, bool updateNominal);
 		Command CancelUpdate();
 		Command OnObjectMarkedForDelete();
 		/// <summary>
