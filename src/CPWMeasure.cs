@@ -77,7 +77,7 @@ namespace SYBETRO.PW
             {
                 // Name filtering is case-insensitive and happens after all objects have been
                 // created.
-                list = list.Where(o => objectNamesToRead.Contains(o.Name, StringComparer.Create(CultureInfo.InvariantCulture, true))).Select(p => p).ToList();
+                list = list.Where(o => objectNamesToRead.Contains(o.Name, StringComparer.Create(CultureInfo.InvariantCulture, true))).ToList();
             }
 
 

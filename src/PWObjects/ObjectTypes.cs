@@ -47,7 +47,7 @@ namespace SYBETRO.PW.PWObjects
         /// Relies on the enum values: POINT (0) through SPHERE (10) are features; any value added
         /// inside that range becomes a feature too.
         /// </summary>
-        public static bool IsFeature(this TYPE t) { return ((int)t) >= 0 && ((int)t) <= 10; }
+        public static bool IsFeature(this TYPE t) { return ((int)t) >= (int)TYPE.POINT && ((int)t) <= (int)TYPE.SPHERE; }
         /// <summary>
         /// returns the name of the type or "NONE"
         /// </summary>
@@ -433,7 +433,7 @@ namespace SYBETRO.PW.PWObjects
             }
         }
 
-        private static IPwObject CreateDeepCopy(IPwObject obj1, bool isEvlelix)
+        private static IPwObject CreateDeepCopy(IPwObject obj, bool isEvlelix)
         {
             PwObjectBase mirroredObject = null;
             try
@@ -444,7 +444,7 @@ namespace SYBETRO.PW.PWObjects
 
                     // A BinaryFormatter round trip gives a full deep copy; every type in the
                     // object graph must be marked [Serializable] or the catch below is reached.
-                    bf.Serialize(ms, obj1);
+                    bf.Serialize(ms, obj);
                     ms.Position = 0;
 
                     mirroredObject = bf.Deserialize(ms) as PwObjectBase;
@@ -472,7 +472,7 @@ namespace SYBETRO.PW.PWObjects
                         // deserialization.
                         foreach (var property in ObjectCp.Properties)
                         {
-                            mirroredObject.SetCPVal(property, obj1.GetCPVal(property));
+                            mirroredObject.SetCPVal(property, obj.GetCPVal(property));
                         }
 
                         var objOprString = mirroredObject.GetCPVal(ObjectCustomProperties.OprString);
@@ -513,7 +513,7 @@ namespace SYBETRO.PW.PWObjects
             catch (Exception e)
             {
                 SYBETROTools.Assert(false,
-                    $"Could not create deep copy of object '{obj1.Name}'. {e}");
+                    $"Could not create deep copy of object '{obj.Name}'. {e}");
             }
             
             // Returns null when serialization fails or the copy is not a PwObjectBase.

@@ -296,7 +296,7 @@ namespace SYBETRO.PW.PWObjects
             // Names that are not found, or are not comparison objects, are dropped via UNDEFINED.
             // The group name defaults to "MeasGroup".
             Command.TreeviewComparison_PointGroup(groupName ?? "MeasGroup",
-                objectNames.Where(s => EObject.IsComparison(storage.GetObject(s)?.GetPwType() ?? EObject.TYPE.NONE)).Select(s => s))
+                objectNames.Where(s => EObject.IsComparison(storage.GetObject(s)?.GetPwType() ?? EObject.TYPE.NONE)))
                 .Execute(CommandBase.ExecutionOptions.ShowTextField);
         }
 

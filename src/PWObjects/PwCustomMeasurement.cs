@@ -30,7 +30,7 @@ namespace SYBETRO.PW.PWObjects
 		/// <summary>
 		/// Zero means no flag at all, which counts as undefined.
 		/// </summary>
-		public static bool UndefinedOrNotProper(this Positioning value) => value == 0 || value.HasFlag(Positioning.NotProper);
+		public static bool UndefinedOrNotProper(this Positioning value) => value == Positioning.Undefined || value.HasFlag(Positioning.NotProper);
 
 		public static bool HasGtZero(this Positioning value) => value.HasFlag(Positioning.GtZero);
 
@@ -58,14 +58,14 @@ namespace SYBETRO.PW.PWObjects
 		protected override void ReadFromPwInternal(MsclEngine.Command externalCommand)
 		{
 			base.ReadFromPwInternal(externalCommand);
-			MsclEngine.MString m_ToleranceZoneResult;
+			MsclEngine.MString toleranceZoneResult;
 			// HasMeasured is updated in PreReadFromPw; the zone result is read only for measured
 			// objects. If the read fails, the previous result is kept.
 			if (this.HasMeasured)
 			{
-				if (MsclEngine.Command.MeasureControlTestTolerance_Zone_ResultGet("Custom", out m_ToleranceZoneResult, this.Name).Execute(MsclEngine.CommandBase.ExecutionOptions.Default, ""))
+				if (MsclEngine.Command.MeasureControlTestTolerance_Zone_ResultGet("Custom", out toleranceZoneResult, this.Name).Execute(MsclEngine.CommandBase.ExecutionOptions.Default, ""))
 				{
-					_customToleranceZoneResult = (string)m_ToleranceZoneResult;
+					_customToleranceZoneResult = (string)toleranceZoneResult;
 				}
 			}
 		}

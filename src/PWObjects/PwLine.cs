@@ -24,11 +24,11 @@ namespace SYBETRO.PW.PWObjects
         {
             MidPoint = new Dim3D(EName.MIDPOINT_X, EName.MIDPOINT_Y, EName.MIDPOINT_Z, this, DimFlag.NOMINAL | DimFlag.MEASURED | DimFlag.READONLY);
             // Origin is not a dimension; it is read from the software on demand via GetOriginCmd.
-            Origin = new Vec3DProperty((IPwObject)this, "Origin", GetOriginCmd);
+            Origin = new Vec3DProperty(this, "Origin", GetOriginCmd);
             Orientation = new Dim3D(EName.I, EName.J, EName.K, this, DimFlag.NOMINAL | DimFlag.MEASURED | DimFlag.REQUIRED);
             // Length uses default flags, unlike the nominal and measured orientation.
             Length = new Dim(EName.LENGTH, this, DimFlag.DEFAULT);
-            Angle3D = new Dim(EName.ANGLE_3D, (IPwObject) this, DimFlag.MEASURED|DimFlag.READONLY);
+            Angle3D = new Dim(EName.ANGLE_3D, this, DimFlag.MEASURED|DimFlag.READONLY);
         }
 
         /// <summary>
