@@ -328,11 +328,11 @@ namespace SYBETRO.PW
                     return; //Nothing to do
                 }
 
-                decisionMaker.ShowActionsForObjects(actions, _ =>
+                decisionMaker.ShowActionsForObjects(actions, confirmedActions =>
                 {
                     using (new LogTransaction("ImportAfterDiff", MainWindow))
                     {
-                        ExecuteObjActions(_);
+                        ExecuteObjActions(confirmedActions);
                     }
                 });
                 return;
@@ -557,7 +557,7 @@ namespace SYBETRO.PW
 
         public static IEnumerable<IPwObject> UsedInSomeSubObjects(IPwObject o, IEnumerable<IPwObject> objects)
         {
-            return objects.Where(obj => obj.SubObjects.Any(so => o.Name.Equals(so.Name, StringComparison.InvariantCultureIgnoreCase))).Select(obj => obj);
+            return objects.Where(obj => obj.SubObjects.Any(so => o.Name.Equals(so.Name, StringComparison.InvariantCultureIgnoreCase)));
         }
 
         private void SelectMeasureMethod()
@@ -592,12 +592,12 @@ namespace SYBETRO.PW
                 }
                 else if (measmethodlist.Count > 1)
                 {
-                    var ddd = new SelectionDialog(Resources.MsgMeasureMethodSelection,
+                    var selectionDialog = new SelectionDialog(Resources.MsgMeasureMethodSelection,
                         measmethodlist.ConvertAll(e => e.ToString()), Resources.TitleSelectMeasureMethod);
-                    int index = ddd.ShowDialogAndGetSelectedOption();
+                    int index = selectionDialog.ShowDialogAndGetSelectedOption();
                     if (index != -1)
                     {
-                        MeasureMethod = measmethodlist.ToList()[index];
+                        MeasureMethod = measmethodlist[index];
                     }
                 }
             }
@@ -617,7 +617,7 @@ namespace SYBETRO.PW
 
         private void SortObjectsByOpr()
         {
-            foreach (var obj in _d3ddata.PwObjects.Where(o => !string.IsNullOrEmpty(o.GetCPVal(ObjectCustomProperties.OprString))).Select(o => o).ToList())
+            foreach (var obj in _d3ddata.PwObjects.Where(o => !string.IsNullOrEmpty(o.GetCPVal(ObjectCustomProperties.OprString))).ToList())
             {
                 string oprType = ((PwObjectBase) obj).OprType;
                 List<PwObjectBase.Opr> oprObjects = ((PwObjectBase) obj).OprObjects;
@@ -678,20 +678,20 @@ namespace SYBETRO.PW
 
                     // The OPR property is written as the type followed by the sorted point names,
                     // joined with ';'. For example: "BA;p1;p2;f1;f2".
-                    var OprString = new List<string>(sortedOprs);
-                    OprString.Insert(0, oprType);
+                    var oprParts = new List<string>(sortedOprs);
+                    oprParts.Insert(0, oprType);
 
-                    obj.SetCPVal(ObjectCustomProperties.OprString, string.Join(";", OprString));
+                    obj.SetCPVal(ObjectCustomProperties.OprString, string.Join(";", oprParts));
 
                     // The first found point is marked as having no relative object. Each next
                     // point is moved right after the previous one in the object list and made
                     // relative to it, which chains the sequence in probing order.
                     IPwObject prevOpr = null;
-                    foreach (string sob in sortedOprs)
+                    foreach (string oprName in sortedOprs)
                     {
                         if (prevOpr == null)
                         {
-                            prevOpr = _d3ddata.GetObject(sob);
+                            prevOpr = _d3ddata.GetObject(oprName);
                             if (prevOpr != null)
                             {
                                 prevOpr.SetCPVal(ObjectCustomProperties.RelativeObject, "NONE");
@@ -699,7 +699,7 @@ namespace SYBETRO.PW
                             else
                             {
                                 Log.Error(
-                                    $"Could not find object \"{sob}\" used as OPR in sequence: {string.Join(", ", sortedOprs)}.");
+                                    $"Could not find object \"{oprName}\" used as OPR in sequence: {string.Join(", ", sortedOprs)}.");
                             }
                         }
                         else
@@ -707,11 +707,11 @@ namespace SYBETRO.PW
                             // This assumes the first entry was found. If it was not, prevOpr stays
                             // null and the following names are also treated as first entries. A
                             // point that is not found is logged and left out of the chain.
-                            IPwObject currObject = _d3ddata.GetObject(sob);
+                            IPwObject currObject = _d3ddata.GetObject(oprName);
                             if (currObject == null)
                             {
                                 Log.Error(
-                                    $"Could not find object \"{sob}\" used as OPR in sequence: {string.Join(", ", sortedOprs)}.");
+                                    $"Could not find object \"{oprName}\" used as OPR in sequence: {string.Join(", ", sortedOprs)}.");
                                 continue;
                             }
 

@@ -42,9 +42,9 @@ namespace SYBETRO.PW
                 if (removePoints)
                 {
                     MStringList points;
-                    CommandBase articleDesc = new Command();
-                    articleDesc.Append(Command.TreeviewFeaturePointNameAllGet(out points));
-                    articleDesc.Execute(CommandBase.ExecutionOptions.Quiet);
+                    CommandBase pointsCommand = new Command();
+                    pointsCommand.Append(Command.TreeviewFeaturePointNameAllGet(out points));
+                    pointsCommand.Execute(CommandBase.ExecutionOptions.Quiet);
 
                     if (points.IsValueProper())
                     {
@@ -223,8 +223,8 @@ namespace SYBETRO.PW
         public void Measure(EInspectionMode inspectionMode)
         {
             PerformanceManager.Start("Measurement");
-            Command dummyCommand = Command.ProjectUpdateAuto_Update("Off");
-            dummyCommand.Execute(CommandBase.ExecutionOptions.Quiet);
+            Command autoUpdateCommand = Command.ProjectUpdateAuto_Update("Off");
+            autoUpdateCommand.Execute(CommandBase.ExecutionOptions.Quiet);
             RefreshEnable(false);
 
             if (inspectionMode == EInspectionMode.PMP)
@@ -241,8 +241,8 @@ namespace SYBETRO.PW
 
             //update the PW main window
             RefreshEnable(true);
-            dummyCommand = Command.ProjectUpdateAuto_Update("On");
-            dummyCommand.Execute(CommandBase.ExecutionOptions.Quiet);
+            autoUpdateCommand = Command.ProjectUpdateAuto_Update("On");
+            autoUpdateCommand.Execute(CommandBase.ExecutionOptions.Quiet);
             PerformanceManager.Stop("Measurement");
         }
 

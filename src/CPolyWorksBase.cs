@@ -214,9 +214,9 @@ namespace SYBETRO.PW
 
         public static void RefreshEnable(bool enable)
         {
-            var inout = enable ? "On" : "Off";
-            WindowRefresh(inout, inout, inout)
-                .Append(TreeviewRefresh(inout))
+            var onOff = enable ? "On" : "Off";
+            WindowRefresh(onOff, onOff, onOff)
+                .Append(TreeviewRefresh(onOff))
                 .Execute();
         }
 

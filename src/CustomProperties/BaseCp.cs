@@ -160,9 +160,9 @@ namespace SYBETRO.PW.CustomProperties
                     setValueAction(cmd, Name, LONG_PROPERTY_VALUE + "=" + newValues.Count);
                     for (var i = 1; i <= newValues.Count; i++)
                     {
-                        string tmpName = Name + "_" + i;
-                        AddPropertyIfNotExists(tmpName);
-                        setValueAction(cmd, tmpName, newValues[i - 1]);
+                        string partName = Name + "_" + i;
+                        AddPropertyIfNotExists(partName);
+                        setValueAction(cmd, partName, newValues[i - 1]);
                     }
                 }
                 else

@@ -109,16 +109,16 @@ namespace SYBETRO.PW.CustomProperties
 			public ProjectCp Create(string name)
 			{
 				var cp = new ProjectCp(name);
-				var r = ProjectCustomProperties.Properties.FirstOrDefault(
+				var existing = ProjectCustomProperties.Properties.FirstOrDefault(
 					p => p.Name.Equals(cp.Name, StringComparison.InvariantCultureIgnoreCase));
-				SYBETROTools.Assert(r == null, "Cannot declare same custom property '" + cp.Name + "'");
-				if (r == null)
+				SYBETROTools.Assert(existing == null, "Cannot declare same custom property '" + cp.Name + "'");
+				if (existing == null)
 				{
 					ProjectCustomProperties.Properties.Add(cp);
 					return cp;
 				}
 
-				return r;
+				return existing;
 			}
 		}
 	}

@@ -180,16 +180,16 @@ namespace SYBETRO.PW.PWObjects
 	    {
 	        MsclEngine.Command cmd = new MsclEngine.Command();
 
-	        MsclEngine.MInt val1;
-	        cmd.Append(MsclEngine.Command.TreeviewNameExist(GetNomName(), out val1));
+	        MsclEngine.MInt nominalExist;
+	        cmd.Append(MsclEngine.Command.TreeviewNameExist(GetNomName(), out nominalExist));
 
-	        MsclEngine.MInt val2;
-	        cmd.Append(MsclEngine.Command.TreeviewNameExist(GetMeasName(), out val2));
+	        MsclEngine.MInt measuredExist;
+	        cmd.Append(MsclEngine.Command.TreeviewNameExist(GetMeasName(), out measuredExist));
 
 	        cmd.Execute(MsclEngine.Command.ExecutionOptions.WaitForPwAndCommandFinished);
 
-	        HasNominal = val1.Value == 1;
-	        HasMeasured = val2.Value == 1;
+	        HasNominal = nominalExist.Value == 1;
+	        HasMeasured = measuredExist.Value == 1;
 	    }
 
 	    protected override MsclEngine.Command CreateInPwInternal()
@@ -304,7 +304,7 @@ namespace SYBETRO.PW.PWObjects
             objectNames = objectNames.Where(s => storage.GetObject(s).GetPwType().IsFeature());
 
 	        cmd.Append(
-	            MsclEngine.Command.TreeviewFeatureGroup(groupName ?? "MeasGroup", objectNames.Select(s => s)));
+	            MsclEngine.Command.TreeviewFeatureGroup(groupName ?? "MeasGroup", objectNames));
 
 	        cmd.Execute(MsclEngine.Command.ExecutionOptions.WaitForPwAndCommandFinished);
 	    }

@@ -175,9 +175,9 @@ namespace SYBETRO.PW.PWObjects
             foreach (IDimension3D edim in this.m_Dimensions3D)
             {
                 idx = 0;
-                foreach (var dim in edim.Name)
+                foreach (var dimName in edim.Name)
                 {
-                    if (dim.ToPwName().Equals(name, StringComparison.InvariantCultureIgnoreCase))
+                    if (dimName.ToPwName().Equals(name, StringComparison.InvariantCultureIgnoreCase))
                     {
                         return edim;
                     }
@@ -974,11 +974,9 @@ namespace SYBETRO.PW.PWObjects
             // creatable.
             return this.m_Dimensions
                        .Where(d => d.Flags.HasFlag(DimFlag.REQUIRED))
-                       .Select(d => d)
                        .All(d => d.IsProper(state)) &&
                    this.m_Dimensions3D
                        .Where(d => d.Flags.HasFlag(DimFlag.REQUIRED))
-                       .Select(d => d)
                        .All(d => d.IsProper(state));
         }
 
@@ -1455,16 +1453,16 @@ namespace SYBETRO.PW.PWObjects
                 return;
             }
 
-            foreach (SubObject t in this.SubObjects)
+            foreach (SubObject subObject in this.SubObjects)
             {
-                IPwObject obj = storage.GetObject(t.Name);
+                IPwObject obj = storage.GetObject(subObject.Name);
                 if (obj != null)
                 {
-                    t.Object = obj;
+                    subObject.Object = obj;
                 }
                 else if (mode == EMode.Write)
                 {
-                    Log.Warn(Resources.MsgReferenceNotFound.TryFormat(Name, t.Name),
+                    Log.Warn(Resources.MsgReferenceNotFound.TryFormat(Name, subObject.Name),
                         nameof(RefreshSubObjects));
                 }
             }

@@ -127,11 +127,11 @@ namespace SYBETRO.PW.PWObjects
         public override void AfterAllObjectsLoaded(IStorage storage)
         {
             base.AfterAllObjectsLoaded(storage);
-            var ret = GetCPVal(ObjectCustomProperties.ConnectedSurfacePoint);
+            var connectedSurfacePoint = GetCPVal(ObjectCustomProperties.ConnectedSurfacePoint);
             // Registration happens only when the named object exists in storage.
-            if (!string.IsNullOrEmpty(ret))
+            if (!string.IsNullOrEmpty(connectedSurfacePoint))
             {
-                IPwObject subObject = storage.GetObject(ret);
+                IPwObject subObject = storage.GetObject(connectedSurfacePoint);
                 if (subObject != null)
                     RegisterSubObject(subObject);
             }

@@ -51,12 +51,12 @@ namespace SYBETRO.PW.PWObjects
         public override void ReadSubObjects()
         {
             Command getCommand = new Command();
-            getCommand.Append(GetBoundedFeatureCommand(true, out MString val));
+            getCommand.Append(GetBoundFeatureCommand(true, out MString boundFeatureName));
             getCommand.Execute(CommandBase.ExecutionOptions.KeepParsing);
             // PolyWorks reports "0" or an empty value when no feature is bound. In that case the
             // default, empty SubObject stays in slot 0.
-            if (val.Value == "0" || string.IsNullOrEmpty(val.Value)) return;
-            SubObjects[0] = new SubObject(val.Value, this);
+            if (boundFeatureName.Value == "0" || string.IsNullOrEmpty(boundFeatureName.Value)) return;
+            SubObjects[0] = new SubObject(boundFeatureName.Value, this);
         }
 
         public override EObject.TYPE GetPwType()
@@ -72,7 +72,7 @@ namespace SYBETRO.PW.PWObjects
             m_AlignZ = new StringProperty(this, "AlignZ", GetAlignZ);
         }
 
-        private Command GetBoundedFeatureCommand(bool nominal, out MString val)
+        private Command GetBoundFeatureCommand(bool nominal, out MString val)
         {
             return Command.TreeviewReference_TargetPointFeaturePropertiesBound_FeatureGet(out val, Name);
         }
@@ -310,10 +310,10 @@ namespace SYBETRO.PW.PWObjects
             {
                 // When the bound object has a position, a new snapshot of that position is
                 // returned on each call. Writing to the snapshot does not change m_Point.
-                return !(BoundObject?.Object is IPositionObject point2) ? m_Point : (Vec3DProperty)new SimpleAttribute<Vec3D>
+                return !(BoundObject?.Object is IPositionObject positionObject) ? m_Point : (Vec3DProperty)new SimpleAttribute<Vec3D>
                 {
-                    Nominal = point2.Position.Nominal,
-                    Measured = point2.Position.Measured,
+                    Nominal = positionObject.Position.Nominal,
+                    Measured = positionObject.Position.Measured,
                 };
             }
         }

@@ -142,8 +142,8 @@ namespace SYBETRO.PW.PWObjects
           // Checked because derived types can override GetPwType and must not get this depth.
           if(GetPwType() == EObject.TYPE.TRIM_POINT)
           {
-            double mat = CpValue.AsDouble(GetCPVal(ObjectCustomProperties.MaterialThickness));
-            ICMD.TREEVIEW.COMPARISON_POINT.TRIM.PROPERTIES.PROBE.CNC.DEPTH.Execute(mat / 2.0, new[] { Name });
+            double materialThickness = CpValue.AsDouble(GetCPVal(ObjectCustomProperties.MaterialThickness));
+            ICMD.TREEVIEW.COMPARISON_POINT.TRIM.PROPERTIES.PROBE.CNC.DEPTH.Execute(materialThickness / 2.0, new[] { Name });
           }
         }
       }
@@ -181,10 +181,10 @@ namespace SYBETRO.PW.PWObjects
         // beyond the ijk tolerance is only logged.
         UpdateSurfaceNormal(Name, Resources.TrimPoint);
 
-        Vec3D defVecFromPw = GetVec3DFromCommand(GetEdgeDirCommand);
-        if (!EdgeDirection.Nominal.IsInTolerance(defVecFromPw, CPolyWorksBase.EqualityToleranceIjk))
+        Vec3D edgeVecFromPw = GetVec3DFromCommand(GetEdgeDirCommand);
+        if (!EdgeDirection.Nominal.IsInTolerance(edgeVecFromPw, CPolyWorksBase.EqualityToleranceIjk))
         {
-          Log.Error(string.Format(Resources.WrnChangedEdgeVector, Name, defVecFromPw.ToSafeStr("0.00000", " "), EdgeDirection.Nominal.ToSafeStr("0.00000", " ")), nameof(UpdateInPwInternal));
+          Log.Error(string.Format(Resources.WrnChangedEdgeVector, Name, edgeVecFromPw.ToSafeStr("0.00000", " "), EdgeDirection.Nominal.ToSafeStr("0.00000", " ")), nameof(UpdateInPwInternal));
         }
       }
 

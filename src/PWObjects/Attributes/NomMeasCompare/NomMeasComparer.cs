@@ -66,9 +66,9 @@ namespace SYBETRO.PW.PWObjects.Attributes.NomMeasCompare
                     }
 
                     object propValue = pi.GetValue(self, null);
-                    var testMatch = comparers.FirstOrDefault(c => c.IsMatch(pi));
+                    var comparer = comparers.FirstOrDefault(c => c.IsMatch(pi));
 
-                    if (testMatch != null)
+                    if (comparer != null)
                     {
                         // found comparer for object
                         string.Format("Comparing {0}.{1} [{2}]", type.Name, pi.Name, pi.PropertyType);
@@ -77,7 +77,7 @@ namespace SYBETRO.PW.PWObjects.Attributes.NomMeasCompare
                         // difference.
                         if (propValue != null)
                         {
-                            testMatch.Compare(propValue, pi.Name, result);
+                            comparer.Compare(propValue, pi.Name, result);
                         }
                     }
                     else if ((pi.PropertyType.GetInterfaces().Any(x => x.IsGenericType && x.GetGenericTypeDefinition() == typeof(IAttribute<>))))
