@@ -331,7 +331,7 @@ namespace SYBETRO.PW.PWObjects
         }
         #endregion
 
-        #region +++++++ MIRR(+++++++
+        #region +++++++ MIRROR +++++++
 
         /// <summary>
         /// Mirrors across the ZX plane by negating y components; for example, nominal position
